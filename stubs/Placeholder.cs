@@ -1,0 +1,37 @@
+// Stand-in of the editor framework: namespaces.
+namespace Brimerel.Framework.Utilities { class __Ns { } }
+namespace Brimerel.Generic.DependencyProperties.Core { class __Ns { } }
+namespace Brimerel.MethodEditor.Generic { class __Ns { } }
+namespace Brimerel.MethodEditor.Generic.AlignmentAttributes { class __Ns { } }
+namespace Brimerel.MethodEditor.Generic.Collections { class __Ns { } }
+namespace Brimerel.MethodEditor.Generic.Editors { class __Ns { } }
+namespace Brimerel.MethodEditor.Generic.Graph { class __Ns { } }
+namespace Brimerel.MethodEditor.Generic.Reporter { class __Ns { } }
+namespace Brimerel.MethodEditor.Generic.Tools { class __Ns { } }
+namespace Brimerel.MethodEditor.Link { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Controls { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Controls.EditorControls { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Data { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.DockingForm.ImplementationBases { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.FileSystem { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Language { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Management { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Model { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.PropertyGrids { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Reports { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.SaveLoad { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Templates { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Arithmetic { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Drawing { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Resources { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Serialization { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Xml { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.XmlNonVisual { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.XmlToolbox { class __Ns { } }
+namespace Brimerel.MethodEditor.Link.Vial { class __Ns { } }
+namespace Brimerel.Prometheus { class __Ns { } }
+namespace Brimerel.Prometheus.Data { class __Ns { } }
+namespace Brimerel.Prometheus.Privileges { class __Ns { } }
+namespace ME.ILink { class __Ns { } }
+namespace Brimerel.Prometheus { class __Ns2 {} }
