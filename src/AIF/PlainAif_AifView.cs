@@ -38,7 +38,7 @@ namespace Brimerel.MethodEditor.Ceres.AIF
         private PlainAif_Aif m_parent;
         private IUiRange m_massFactory;
         private CeresValues m_instrumentValues;
-        private ChargeSetConverter m_chargeStateConverter = new ChargeSetConverter();
+        private Brimerel.MethodEditor.Ceres.Editors.ChargeSetConverter m_chargeStateConverter = new Brimerel.MethodEditor.Ceres.Editors.ChargeSetConverter();
 
         internal PlainAif_AifView(PlainAif_Aif parent)
         {
@@ -141,7 +141,7 @@ namespace Brimerel.MethodEditor.Ceres.AIF
         [RefreshProperties(RefreshProperties.Repaint)]
         [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+        [Editor(typeof(Brimerel.MethodEditor.Ceres.Editors.CollisionEnergyConverter), typeof(TypeConverter))]
         public CollisionEnergies HcdEnergy
         {
             get { return m_parent.HcdEnergies; }

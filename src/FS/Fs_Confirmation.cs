@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Brimerel.Generic.DependencyProperties.Core;
-using Brimerel.MethodEditor.Ceres.FS.Local_Variables;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link;
 using Brimerel.MethodEditor.Link.Data;

@@ -173,7 +173,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
         [RefreshProperties(RefreshProperties.Repaint)]
         [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor), typeof(System.Drawing.Design.UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
+        [Editor(typeof(Brimerel.MethodEditor.Ceres.Editors.CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
         public CollisionEnergies HcdEnergyAif
         {
             get { return m_parent.HcdEnergies; }

@@ -442,7 +442,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
         [System.ComponentModel.RefreshProperties(System.ComponentModel.RefreshProperties.Repaint)]
         [DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [System.ComponentModel.Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
-        [System.ComponentModel.Editor(typeof(CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
+        [System.ComponentModel.Editor(typeof(Brimerel.MethodEditor.Ceres.Editors.CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
         public CollisionEnergies HcdEnergyDia
         {
             get

@@ -240,7 +240,7 @@ namespace Brimerel.MethodEditor.Ceres.PRM
 		[RefreshProperties(RefreshProperties.Repaint)]
 		[DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
 		[Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
-		[Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+		[Editor(typeof(Brimerel.MethodEditor.Ceres.Editors.CollisionEnergyConverter), typeof(TypeConverter))]
 		public CollisionEnergies HcdEnergyMsMs
 		{
 			get { return m_parent.HcdEnergies; }

@@ -541,7 +541,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
           // template.
           if (inclusion.DataRows < 1)
           {
-            string path = Get(DescriptionType.MasterTemplate) + '.' + Sim_General.Templates + '.' + SummaryHelperInvariant.GetName(typeof(Sim_MsMsView), nameof(MsMsConfirmation));
+            string path = Get(DescriptionType.MasterTemplate) + '.' + Sim_Fullscan.Templates + '.' + SummaryHelperInvariant.GetName(typeof(Sim_MsMsView), nameof(MsMsConfirmation));
 
             items.Add(new Cfr21Entry(Cfr21Entry.Type.Orbitrap, "Inclusion list is empty", path));
           }
