@@ -255,7 +255,7 @@ namespace Brimerel.MethodEditor.Generic
 		public virtual decimal MethodTimeDefault { get { return 10M; } }
 
 		/// <summary>Longest method [min].</summary>
-		public virtual decimal MethodTimeMaximum { get { return 1440M; } }
+		public virtual decimal MethodTimeMaximum { get { return 60M; } }
 
 		public virtual CollisionEnergyMode CollisionEnergyMode { get { return CollisionEnergyMode.Normalized; } }
 
