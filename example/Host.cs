@@ -187,7 +187,8 @@ namespace Ceres.Example
 			int equals = argument.IndexOf('=');
 			string name = (equals < 0 ? argument : argument.Substring(0, equals)).Trim();
 			string text = equals < 0 ? "" : argument.Substring(equals + 1).Trim();
-			GridRow row = rows.FirstOrDefault(candidate => candidate.DisplayName == name);
+			// "<category> | <row>" picks a row whose name is also used in another category.
+			GridRow row = rows.FirstOrDefault(candidate => candidate.DisplayName == name || candidate.Category + " | " + candidate.DisplayName == name);
 			if (row == null)
 			{
 				output.AppendLine("no row " + name);

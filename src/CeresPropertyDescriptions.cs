@@ -63,6 +63,7 @@ namespace Brimerel.MethodEditor.Ceres
 			Add("vDIA isolation range 7", vDIAisorange);
 			Add("vDIA isolation range 8", vDIAisorange);
 			Add("# vDIA segments", vDIAsegments);
+			Add("Number of scan ranges", NumberScanRanges);
 		}
 	}
 

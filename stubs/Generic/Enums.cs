@@ -114,8 +114,11 @@ namespace Brimerel.MethodEditor.Generic
 		/// <summary>Pick others if idle. Bit 21: 0x50200101, Confirmation (0) and Discovery (1) differ, so it is not carried over.</summary>
 		PickOtherIfIdle = 1L << 21,
 
-		/// <summary>Named only in Sim_Fullscan's Relevant; no value found behind it.</summary>
-		DdScanPrediction = 1L << 22,
+		/// <summary>
+		/// Named only in Sim_Fullscan's Relevant: the SIM scan settings that its view reports and that
+		/// its Relevant names nowhere else (so the polarity copy follows them); a group, no bit of its own.
+		/// </summary>
+		DdScanPrediction = SourceEnergy | SpectrumDataType | Microscans | IsolationOffset | LoopCount | MsxCount,
 
 		/// <summary>Intensity threshold. Bit 23: Confirmation element.</summary>
 		IntensityThreshold = 1L << 23,

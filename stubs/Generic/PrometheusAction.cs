@@ -79,6 +79,8 @@ namespace Brimerel.MethodEditor.Generic
 				AgcTarget = 1000000;
 				MaxInjectTime = -1;
 				Microscans = 1;
+				// Off (the views show 0 as "―"), so setting "―" is no modification.
+				SourceEnergy = 0m;
 				SpectrumDataType = InstrumentValues.SpectrumDataTypeDefault;
 				IsolationOffset = 0;
 				DefaultChargeState = 1;

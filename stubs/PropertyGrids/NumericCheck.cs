@@ -155,20 +155,22 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 		public decimal ParseValue(object owner, string text, CultureInfo culture)
 		{
 			string trimmed = (text ?? "").Trim();
-			foreach (var substitute in GetSubstitutes())
-			{
-				if (string.Equals(substitute.Name, trimmed, StringComparison.CurrentCultureIgnoreCase))
-				{
-					return substitute.Value;
-				}
-			}
 			decimal minimum = GetMinimum(owner);
 			decimal maximum = GetMaximum(owner);
+			// The minimum's own text first, so what is shown for the minimum reads back as the minimum
+			// (Sim_MsMsView's dynamic exclusion names "auto" in both lists).
 			foreach (string name in GetMinimumSubstitutes())
 			{
 				if (string.Equals(name, trimmed, StringComparison.CurrentCultureIgnoreCase))
 				{
 					return minimum;
+				}
+			}
+			foreach (var substitute in GetSubstitutes())
+			{
+				if (string.Equals(substitute.Name, trimmed, StringComparison.CurrentCultureIgnoreCase))
+				{
+					return substitute.Value;
 				}
 			}
 			if (trimmed.Length == 0)

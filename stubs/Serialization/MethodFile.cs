@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link.Data;
@@ -164,9 +165,19 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
 			return method;
 		}
 
+		/// <summary>
+		/// A new node of the prototype's own class: a class that only carries an older XmlName
+		/// inherits CreateNewInstance, which would give the current class.
+		/// </summary>
+		private static PrometheusAction NewOfClass(PrometheusAction prototype)
+		{
+			ConstructorInfo constructor = prototype.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IToolbox), typeof(InstrumentValues) }, null);
+			return constructor == null ? prototype.CreateInstance() : (PrometheusAction)constructor.Invoke(new object[] { prototype.Toolbox, prototype.InstrumentValues });
+		}
+
 		private static PrometheusAction Read(XmlElement element, Toolbox toolbox, Dictionary<string, PrometheusAction> prototypes, List<PrometheusAction> loaded)
 		{
-			PrometheusAction node = prototypes[element.GetAttribute("Type")].CreateInstance();
+			PrometheusAction node = NewOfClass(prototypes[element.GetAttribute("Type")]);
 			loaded.Add(node);
 			node.Deserialize(SerializationDictionary.ReadFrom(element.ChildNodes.Cast<XmlNode>()));
 			foreach (XmlElement childElement in element.ChildNodes.OfType<XmlElement>().Where(child => child.Name == "Node"))

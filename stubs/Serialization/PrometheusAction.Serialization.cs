@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 
@@ -47,9 +48,22 @@ namespace Brimerel.MethodEditor.Generic
 			MasterId = (InheritParentsMasterId && parent != null) ? parent.MasterId : counter.Next();
 		}
 
+		/// <summary>
+		/// The name an element is stored under: its first declared name (ToString picks any alias),
+		/// the dd master id as DdMasterId (that alias names the first mass), isolation as Isolation.
+		/// </summary>
 		private static string FileName(PrometheusElements element)
 		{
-			return element == PrometheusElements.IsolationRange ? "Isolation" : element.ToString();
+			switch (element)
+			{
+			case PrometheusElements.IsolationRange:
+				return "Isolation";
+			case PrometheusElements.MasterScan:
+				return "DdMasterId";
+			case PrometheusElements.DdFirstMass:
+				return "DdFirstMass";
+			}
+			return typeof(PrometheusElements).GetFields(BindingFlags.Public | BindingFlags.Static).First(field => (PrometheusElements)field.GetValue(null) == element).Name;
 		}
 
 		/// <summary>The node's values as the file stores them.</summary>
@@ -100,16 +114,30 @@ namespace Brimerel.MethodEditor.Generic
 				if (range != null)
 				{
 					string high;
-					if (values.TryGet(FileName(element) + "_low", out text) && values.TryGet(FileName(element) + "_high", out high))
+					if (TryGet(values, element, "_low", out text) && TryGet(values, element, "_high", out high))
 					{
 						range.Set(ParseDecimal(text), ParseDecimal(high));
 					}
 				}
-				else if (values.TryGet(FileName(element), out text))
+				else if (TryGet(values, element, "", out text))
 				{
 					SetElementValue(element, Parse(element, text));
 				}
 			}
+		}
+
+		/// <summary>The stored text of an element, under its file name or any other name of its value (DdMasterId is the master id's).</summary>
+		private static bool TryGet(ISerializationDictionary values, PrometheusElements element, string suffix, out string text)
+		{
+			text = null;
+			foreach (string name in new[] { FileName(element) }.Concat(Enum.GetNames(typeof(PrometheusElements)).Where(alias => alias != "DdMasterId" && (PrometheusElements)Enum.Parse(typeof(PrometheusElements), alias) == element)))
+			{
+				if (values.TryGet(name + suffix, out text))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private object Parse(PrometheusElements element, string text)
