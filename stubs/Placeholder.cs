@@ -1,37 +1,26 @@
-// Stand-in of the editor framework: namespaces.
-namespace Brimerel.Framework.Utilities { class __Ns { } }
-namespace Brimerel.Generic.DependencyProperties.Core { class __Ns { } }
-namespace Brimerel.MethodEditor.Generic { class __Ns { } }
-namespace Brimerel.MethodEditor.Generic.AlignmentAttributes { class __Ns { } }
-namespace Brimerel.MethodEditor.Generic.Collections { class __Ns { } }
-namespace Brimerel.MethodEditor.Generic.Editors { class __Ns { } }
-namespace Brimerel.MethodEditor.Generic.Graph { class __Ns { } }
-namespace Brimerel.MethodEditor.Generic.Reporter { class __Ns { } }
-namespace Brimerel.MethodEditor.Generic.Tools { class __Ns { } }
-namespace Brimerel.MethodEditor.Link { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Controls { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Controls.EditorControls { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Data { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.DockingForm.ImplementationBases { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.FileSystem { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Language { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Management { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Model { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.PropertyGrids { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Reports { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.SaveLoad { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Templates { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox.Arithmetic { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox.Drawing { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox.Resources { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox.Serialization { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox.Xml { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox.XmlNonVisual { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Toolbox.XmlToolbox { class __Ns { } }
-namespace Brimerel.MethodEditor.Link.Vial { class __Ns { } }
-namespace Brimerel.Prometheus { class __Ns { } }
-namespace Brimerel.Prometheus.Data { class __Ns { } }
-namespace Brimerel.Prometheus.Privileges { class __Ns { } }
-namespace ME.ILink { class __Ns { } }
-namespace Brimerel.Prometheus { class __Ns2 {} }
+// Stand-in of the method editor's framework, written from the plug-in's calls: namespaces the
+// plug-in imports that hold nothing it uses; each gets one empty marker type so that it exists.
+namespace Brimerel.Framework.Utilities { internal static class NamespaceMarker { } }
+namespace Brimerel.Generic.DependencyProperties.Core { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Generic.AlignmentAttributes { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Generic.Collections { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Generic.Graph { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Generic.Tools { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Controls { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Controls.EditorControls { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.DockingForm.ImplementationBases { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.FileSystem { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Language { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Model { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Reports { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.SaveLoad { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Templates { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Arithmetic { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Drawing { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Resources { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.Xml { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.XmlNonVisual { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Toolbox.XmlToolbox { internal static class NamespaceMarker { } }
+namespace Brimerel.MethodEditor.Link.Vial { internal static class NamespaceMarker { } }
+namespace Brimerel.Prometheus.Data { internal static class NamespaceMarker { } }
+namespace ME.ILink { internal static class NamespaceMarker { } }
