@@ -2,6 +2,7 @@ using System.Linq;
 using Brimerel.MethodEditor.Generic;
 using Ceres.Example;
 using Xunit;
+using static Ceres.Tests.Script;
 
 namespace Ceres.Tests
 {
@@ -10,11 +11,6 @@ namespace Ceres.Tests
 		private static PrometheusAction Aif(PrometheusAction fullScan)
 		{
 			return (PrometheusAction)fullScan.CompoundChildren.Single();
-		}
-
-		private static PrometheusAction Copy(PrometheusAction head)
-		{
-			return head.Children.OfType<PrometheusAction>().SingleOrDefault(child => child.GetType() == head.GetType());
 		}
 
 		[Fact]

@@ -1,23 +1,13 @@
 using System.Linq;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Link.PropertyGrids;
 using Ceres.Example;
 using Xunit;
+using static Ceres.Tests.Script;
 
 namespace Ceres.Tests
 {
 	public class FullMsTests
 	{
-		private static PrometheusAction Copy(Host host)
-		{
-			return host.Selected.Children.OfType<PrometheusAction>().SingleOrDefault(child => child.GetType() == host.Selected.GetType());
-		}
-
-		private static string Row(PrometheusAction node, string name)
-		{
-			return PropertyGridRows.GetRows(node.PropertyContent, UserRole.ApplicationSpecialist).Single(row => row.DisplayName == name).Text;
-		}
-
 		[Fact]
 		public void FullMsIsEditedThroughTheTemplate()
 		{
@@ -60,7 +50,7 @@ namespace Ceres.Tests
 			Host host = new Host();
 			host.Execute("add Full MS");
 			host.Execute("set Polarity = PositiveAndNegative");
-			PrometheusAction copy = Copy(host);
+			PrometheusAction copy = Copy(host.Selected);
 			Assert.Equal(InstrumentPolarity.Negative, copy.Polarity);
 			Assert.Equal(InstrumentPolarity.Positive, host.Selected.Polarity);
 
@@ -76,7 +66,7 @@ namespace Ceres.Tests
 			Assert.Equal(InstrumentPolarity.Negative, copy.Polarity);
 
 			host.Execute("set Polarity = positive");
-			Assert.Null(Copy(host));
+			Assert.Null(Copy(host.Selected));
 			Assert.True(copy.Disposed);
 			Assert.Contains("Modified: Full MS.Full MS.Resolution", host.Execute("changes"));
 		}

@@ -1,33 +1,18 @@
 using System.IO;
 using System.Linq;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Link.PropertyGrids;
 using Ceres.Example;
 using Xunit;
+using static Ceres.Tests.Script;
 
 namespace Ceres.Tests
 {
 	public class PrmTests
 	{
-		private static Host Run(params string[] lines)
-		{
-			Host host = new Host();
-			foreach (string line in lines)
-			{
-				host.Execute(line);
-			}
-			return host;
-		}
-
-		private static string Row(PrometheusAction node, string name)
-		{
-			return PropertyGridRows.GetRows(node.PropertyContent, UserRole.Administrator).Single(row => row.DisplayName == name).Text;
-		}
-
 		[Fact]
 		public void PrmThroughTheTemplate()
 		{
-			Host host = Run("add PRM", "role Administrator");
+			Host host = NewHost("add PRM", "role Administrator");
 			Assert.Equal("35,000", Row(host.Selected, "Resolution"));
 			Assert.Equal("30.0", Row(host.Selected, "(N)CE / stepped (N)CE"));
 			Assert.Equal("auto", Row(host.Selected, "Maximum IT"));
@@ -52,10 +37,10 @@ namespace Ceres.Tests
 		public void LoadedMultiplexingAndAnIsolationWindowPastItsLimit()
 		{
 			string file = Path.GetTempFileName();
-			Run("add PRM", "save " + file);
+			NewHost("add PRM", "save " + file);
 			string xml = File.ReadAllText(file).Replace("<Value Name=\"MsxCount\">1</Value>", "<Value Name=\"MsxCount\">3</Value>").Replace("<Value Name=\"Isolation_high\">2.0</Value>", "<Value Name=\"Isolation_high\">150</Value>");
 			File.WriteAllText(file, xml);
-			Host host = Run("load " + file);
+			Host host = NewHost("load " + file);
 			File.Delete(file);
 			Assert.Equal("PRM multiplexed 3 times", host.Selected.Get(DescriptionType.Summary));
 			Assert.Equal("Parallel Reaction Monitoring multiplexed 3 times requires an inclusion list", host.Selected.Get(DescriptionType.Descriptive));
@@ -65,16 +50,16 @@ namespace Ceres.Tests
 		[Fact]
 		public void PrmFollowsOnlyAFullMs()
 		{
-			Assert.Contains("added PRM as experiment 2", Run("add Full MS").Execute("add PRM"));
-			Assert.Contains("refused", Run("add Full MS - AIF").Execute("add PRM"));
-			Assert.Contains("refused", Run("add PRM").Execute("add PRM"));
-			Assert.Contains("refused", Run("add Full MS", "add PRM").Execute("add PRM"));
+			Assert.Contains("added PRM as experiment 2", NewHost("add Full MS").Execute("add PRM"));
+			Assert.Contains("refused", NewHost("add Full MS - AIF").Execute("add PRM"));
+			Assert.Contains("refused", NewHost("add PRM").Execute("add PRM"));
+			Assert.Contains("refused", NewHost("add Full MS", "add PRM").Execute("add PRM"));
 		}
 
 		[Fact]
 		public void EmptyInclusionListIsReported()
 		{
-			Host host = Run("add PRM");
+			Host host = NewHost("add PRM");
 			Assert.Contains("PRM: Inclusion list is empty", host.Execute("check"));
 			host.Execute("inclusion 500.3");
 			Assert.Equal("0 entries", host.Execute("check").Trim());

@@ -4,20 +4,12 @@ using System.Linq;
 using Brimerel.MethodEditor.Generic;
 using Ceres.Example;
 using Xunit;
+using static Ceres.Tests.Script;
 
 namespace Ceres.Tests
 {
 	public class SaveLoadTests
 	{
-		static string TempFile()
-		{
-			return Path.Combine(Path.GetTempPath(), "ceres-" + Guid.NewGuid().ToString("N") + ".xml");
-		}
-
-		static string Run(Host host, params string[] lines)
-		{
-			return string.Concat(lines.Select(host.Execute));
-		}
 
 		/// <summary>Full MS (3 ranges, switched, Confirmation) with a PRM; its grid, summary and settings.</summary>
 		static Host MixedMethod(string file)

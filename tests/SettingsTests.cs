@@ -3,21 +3,12 @@ using System.IO;
 using System.Linq;
 using Ceres.Example;
 using Xunit;
+using static Ceres.Tests.Script;
 
 namespace Ceres.Tests
 {
 	public class SettingsTests
 	{
-		static string TempFile()
-		{
-			return Path.Combine(Path.GetTempPath(), "ceres-" + Guid.NewGuid().ToString("N") + ".xml");
-		}
-
-		static string Run(Host host, params string[] lines)
-		{
-			return string.Concat(lines.Select(host.Execute));
-		}
-
 		[Fact]
 		public void GlobalSettingsShowSetSummarizeAndReset()
 		{

@@ -1,37 +1,17 @@
 using System.Linq;
 using Brimerel.MethodEditor.Generic;
-using Brimerel.MethodEditor.Link.PropertyGrids;
 using Ceres.Example;
 using Xunit;
+using static Ceres.Tests.Script;
 
 namespace Ceres.Tests
 {
 	public class SimTests
 	{
-		private static Host Run(params string[] lines)
-		{
-			Host host = new Host();
-			foreach (string line in lines)
-			{
-				host.Execute(line);
-			}
-			return host;
-		}
-
-		private static PrometheusAction Copy(PrometheusAction head)
-		{
-			return head.Children.OfType<PrometheusAction>().Single(child => child.GetType() == head.GetType());
-		}
-
-		private static string Row(PrometheusAction node, string name)
-		{
-			return PropertyGridRows.GetRows(node.PropertyContent, UserRole.Developer).Single(row => row.Category + " | " + row.DisplayName == name).Text;
-		}
-
 		[Fact]
 		public void SimWithDdMs2ThroughTheTemplate()
 		{
-			Host host = Run("add SIM", "role Developer");
+			Host host = NewHost("add SIM", "role Developer");
 			Assert.Equal("35,000", Row(host.Selected, "SIM | Resolution"));
 			Assert.Equal("5e4", Row(host.Selected, "SIM | AGC target"));
 			Assert.Equal("2.0 m/z", Row(host.Selected, "SIM | Isolation window"));
@@ -58,7 +38,7 @@ namespace Ceres.Tests
 		[Fact]
 		public void InclusionListEmptyOrSpanningMoreThanTheRatioWithMultiplexing()
 		{
-			Host host = Run("add SIM", "role Developer");
+			Host host = NewHost("add SIM", "role Developer");
 			Assert.Contains("Inclusion list is empty", host.Execute("check"));
 			host.Execute("inclusion 200 4000");
 			Assert.Equal("0 entries", host.Execute("check").Trim());
@@ -71,7 +51,7 @@ namespace Ceres.Tests
 		[Fact]
 		public void TheCopyGetsItsOwnMirroredDdMs2ChildAndLosesItWithTheHead()
 		{
-			Host host = Run("add SIM", "set dd-MS² = Confirmation", "set Fixed first mass = 150", "set (N)CE / stepped (N)CE = 25, 35");
+			Host host = NewHost("add SIM", "set dd-MS² = Confirmation", "set Fixed first mass = 150", "set (N)CE / stepped (N)CE = 25, 35");
 			PrometheusAction copy = Copy(host.Selected);
 			PrometheusAction headMsMs = host.Selected.Children.OfType<PrometheusAction>().Single(child => child != copy);
 			PrometheusAction copyMsMs = copy.Children.OfType<PrometheusAction>().Single();
