@@ -148,12 +148,8 @@ namespace Brimerel.MethodEditor.Generic
 				range.Changed += (sender, e) => FireContentChanged();
 				m_values[element] = range;
 				value = range;
-				EnsureNew();
 			}
-			else
-			{
-				EnsureNew();
-			}
+			EnsureNew();
 			return (Range)value;
 		}
 
@@ -420,11 +416,6 @@ namespace Brimerel.MethodEditor.Generic
 			EnsureNew();
 			object value;
 			return m_backup.TryGetValue(element, out value) ? value : null;
-		}
-
-		public bool IsModified(PrometheusElements element)
-		{
-			return !Equals(GetElementValue(element), GetElementBackup(element));
 		}
 
 		/// <summary>

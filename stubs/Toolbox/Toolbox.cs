@@ -52,9 +52,6 @@ namespace Brimerel.MethodEditor.Link.Toolbox
 
 		public SerializeToolbox SerializeToolbox { get; private set; }
 
-		/// <summary>How often a node asked for the selection to be updated.</summary>
-		public int SelectionUpdates { get; private set; }
-
 		/// <summary>While true, links are made as asked, without the nodes' rules (loading, copying).</summary>
 		public bool Unchecked { get; set; }
 
@@ -124,9 +121,9 @@ namespace Brimerel.MethodEditor.Link.Toolbox
 			}
 		}
 
+		/// <summary>The host has no grid open that would need rebuilding: each command reads the rows anew.</summary>
 		public void SelectionUpdated(bool investigate)
 		{
-			++SelectionUpdates;
 		}
 
 		public IRange CreateRange(IRange range)
@@ -205,16 +202,6 @@ namespace Brimerel.MethodEditor.Link.Toolbox
 		IEnumerable<INode> INode.DownNodes
 		{
 			get { return new INode[] { Segment, Inclusion }; }
-		}
-
-		internal void FireContentChanged()
-		{
-			ContentChanged?.Invoke(this, EventArgs.Empty);
-		}
-
-		internal void FireDisposing()
-		{
-			Disposing?.Invoke(this, EventArgs.Empty);
 		}
 	}
 
