@@ -67,16 +67,19 @@ namespace Ceres.Tests
 		}
 
 		[Fact]
-		public void OlderXmlNamesLoadIntoTheirOwnClasses()
+		public void OlderXmlNamesLoadIntoTheCurrentClasses()
 		{
 			string file = TempFile();
-			Host host = new Host();
-			Run(host, "add Full MS", "set dd-MS² = Discovery", "save " + file);
-			File.WriteAllText(file, File.ReadAllText(file).Replace("FullMS.Fullscan.2", "FullMS.Fullscan.1").Replace("FullMS.Discovery.2", "FullMS.Discovery.1"));
+			Run(NewHost("add Full MS", "set dd-MS² = Discovery", "set Resolution = 35000", "add PRM"), "save " + file);
+			File.WriteAllText(file, File.ReadAllText(file).Replace(".2\"", ".1\""));
 			Host loaded = new Host();
-			Assert.Contains("Full MS with Discovery", loaded.Execute("load " + file));
-			Assert.Equal("FullMS.Fullscan.1", loaded.Selected.XmlNameOf);
-			Assert.Equal("FullMS.Discovery.1", ((PrometheusAction)loaded.Selected.Children.Single()).XmlNameOf);
+			Assert.Contains("Full MS with Discovery, PRM", loaded.Execute("load " + file));
+			loaded.Execute("role ApplicationSpecialist");
+			Assert.Contains("dd-MS² Discovery | Resolution | 17,500", loaded.Execute("show"));
+			Assert.Equal("Polarity = PositiveAndNegative", loaded.Execute("set Polarity = switching").Trim());
+			Assert.NotNull(Copy(loaded.Selected));
+			loaded.Execute("save " + file);
+			Assert.DoesNotContain(".1\"", File.ReadAllText(file));
 		}
 
 		[Fact]

@@ -1,9 +1,8 @@
 // Stand-in of the method editor's framework, written from the plug-in's calls: the host's method
-// file. Each node is stored under its XmlName; loading finds the class through the hidden tools.
+// file. Each node is stored under its XmlName; loading creates it from the hidden tool of that name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Link.Data;
@@ -165,19 +164,9 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
 			return method;
 		}
 
-		/// <summary>
-		/// A new node of the prototype's own class: a class that only carries an older XmlName
-		/// inherits CreateNewInstance, which would give the current class.
-		/// </summary>
-		private static PrometheusAction NewOfClass(PrometheusAction prototype)
-		{
-			ConstructorInfo constructor = prototype.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IToolbox), typeof(InstrumentValues) }, null);
-			return constructor == null ? prototype.CreateInstance() : (PrometheusAction)constructor.Invoke(new object[] { prototype.Toolbox, prototype.InstrumentValues });
-		}
-
 		private static PrometheusAction Read(XmlElement element, Toolbox toolbox, Dictionary<string, PrometheusAction> prototypes, List<PrometheusAction> loaded)
 		{
-			PrometheusAction node = NewOfClass(prototypes[element.GetAttribute("Type")]);
+			PrometheusAction node = prototypes[element.GetAttribute("Type")].CreateInstance();
 			loaded.Add(node);
 			node.Deserialize(SerializationDictionary.ReadFrom(element.ChildNodes.Cast<XmlNode>()));
 			foreach (XmlElement childElement in element.ChildNodes.OfType<XmlElement>().Where(child => child.Name == "Node"))
