@@ -90,6 +90,17 @@ namespace Ceres.Tests
 		}
 
 		[Fact]
+		public void ASavedMethodRecordsTheFeatureItNeeds()
+		{
+			string path = Path.GetTempFileName();
+			Load().Execute("save " + path);
+			Assert.Contains("<Value Name=\"FeatureLoadSets\">vDia</Value>", File.ReadAllText(path));
+			Host loaded = new Host();
+			loaded.Execute("load " + path);
+			Assert.Contains("[Feature_License] Global settings: Method requires license of Variable Data Independent Acquisition (vDIA)", loaded.Execute("check"));
+		}
+
+		[Fact]
 		public void TheTemplateIsWithheldWithoutTheLicence()
 		{
 			Host host = new Host();

@@ -21,6 +21,7 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
 
 			XmlElement settings = document.CreateElement("Settings");
 			root.AppendChild(settings);
+			CollectFeatureRequirements(method, toolbox.InstrumentValues);
 			SerializationDictionary values = toolbox.InstrumentValues.GetSegmentSettings(0) as SerializationDictionary;
 			if (values != null)
 			{
@@ -50,6 +51,19 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
 			document.Save(path);
 
 			ResetModified(method, toolbox);
+		}
+
+		/// <summary>The licensed features that the method's nodes need now become the instrument values' feature load sets.</summary>
+		private static void CollectFeatureRequirements(Method method, InstrumentValues values)
+		{
+			HashSet<string> required = new HashSet<string>();
+			HashSet<string> errorCausing = new HashSet<string>();
+			foreach (PrometheusAction node in All(method.Segment.Children))
+			{
+				node.CollectedFeatureRequirements(required, errorCausing);
+			}
+			values.FeatureLoadSets.Clear();
+			values.AddFeatureRequirements(required);
 		}
 
 		/// <summary>After a save or a load, nothing counts as modified.</summary>
