@@ -59,7 +59,7 @@ namespace Ceres.Tests
 			Assert.Equal("200-2800", copy.MassRange.ToString());
 			Assert.Equal(InstrumentPolarity.Negative, copy.Polarity);
 			Assert.Contains("factor 15", host.Execute("set Scan range = 100-3000"));
-			Assert.Contains("AIF / (N)CE / stepped (N)CE / 25, 35", host.Execute("summary"));
+			Assert.Contains("AIF / (N)CE / stepped (N)CE / 25.0, 35.0", host.Execute("summary"));
 			Assert.Contains("Modified: AIF.AIF.Scan range = 200-2800 (was 80-1000)", host.Execute("changes"));
 			Assert.Equal("All Ion Fragmentation of whole scan range", host.Selected.Get(DescriptionType.Description));
 			Assert.StartsWith("refused", host.Execute("add AIF"));

@@ -47,7 +47,7 @@ namespace Ceres.Tests
 
 			string summary = host.Execute("summary");
 			Assert.StartsWith("Full MS with Confirmation", summary);
-			Assert.Contains("dd-MS² Confirmation / (N)CE / stepped (N)CE / 25, 30, 35", summary);
+			Assert.Contains("dd-MS² Confirmation / (N)CE / stepped (N)CE / 25.0, 30.0, 35.0", summary);
 			string changes = host.Execute("changes");
 			Assert.Contains("Modified: Full MS.General.dd-MS² = Confirmation (was ―)", changes);
 			Assert.Contains("Modified: Full MS.dd-MS² Confirmation.Loop count = 3 (was 1)", changes);

@@ -21,24 +21,20 @@ namespace Brimerel.MethodEditor.Generic
 	/// </summary>
 	public class GlobalSettings : ICopyTo<GlobalSettings>
 	{
-		/// <summary>One global setting: its element, key, display name, unit, digits, limits and default.</summary>
+		/// <summary>One global setting: its element, key (the view's property), display name and whether it is a switch.</summary>
 		internal sealed class Row
 		{
-			internal Row(GlobalSettingsElements element, string key, string displayName, string unit, int digits, bool isSwitch)
+			internal Row(GlobalSettingsElements element, string key, string displayName, bool isSwitch)
 			{
 				Element = element;
 				Key = key;
 				DisplayName = displayName;
-				Unit = unit;
-				Digits = digits;
 				IsSwitch = isSwitch;
 			}
 
 			internal GlobalSettingsElements Element { get; }
 			internal string Key { get; }
 			internal string DisplayName { get; }
-			internal string Unit { get; }
-			internal int Digits { get; }
 			internal bool IsSwitch { get; }
 		}
 
@@ -57,14 +53,14 @@ namespace Brimerel.MethodEditor.Generic
 
 		internal static readonly Row[] Rows =
 		{
-			new Row(GlobalSettingsElements.ChromatogramPeakWidth, "ChromPeakWidth", PeakWidthName, "s", 1, false),
-			new Row(GlobalSettingsElements.RunStart, "RunStart", RunStartName, "min", 2, false),
-			new Row(GlobalSettingsElements.RunEnd, "RunEnd", RunEndName, "min", 2, false),
-			new Row(GlobalSettingsElements.DetectMSn, "DetectMSn", DetectMSnName, null, 0, true),
-			new Row(GlobalSettingsElements.MsMsQuadrupole, "MsMsQuadrupole", MsMsQuadrupoleName, null, 0, true),
-			new Row(GlobalSettingsElements.GlobalFilterGeneric, "GlobalFilterGeneric", FilterGenericName, null, 0, true),
-			new Row(GlobalSettingsElements.GlobalFilterEtd, "GlobalFilterEtd", FilterEtdName, null, 0, true),
-			new Row(GlobalSettingsElements.AdvancedDebugging, "AdvancedDebugging", AdvancedDebuggingName, null, 0, true),
+			new Row(GlobalSettingsElements.ChromatogramPeakWidth, "ChromPeakWidth", PeakWidthName, false),
+			new Row(GlobalSettingsElements.RunStart, "RunStart", RunStartName, false),
+			new Row(GlobalSettingsElements.RunEnd, "RunEnd", RunEndName, false),
+			new Row(GlobalSettingsElements.DetectMSn, "DetectMSn", DetectMSnName, true),
+			new Row(GlobalSettingsElements.MsMsQuadrupole, "MsMsQuadrupole", MsMsQuadrupoleName, true),
+			new Row(GlobalSettingsElements.GlobalFilterGeneric, "GlobalFilterGeneric", FilterGenericName, true),
+			new Row(GlobalSettingsElements.GlobalFilterEtd, "GlobalFilterEtd", FilterEtdName, true),
+			new Row(GlobalSettingsElements.AdvancedDebugging, "AdvancedDebugging", AdvancedDebuggingName, true),
 		};
 
 		readonly InstrumentValues m_owner;
@@ -228,18 +224,6 @@ namespace Brimerel.MethodEditor.Generic
 			}
 		}
 
-		/// <summary>The text of a value as shown to the user.</summary>
-		internal string Format(Row row, CultureInfo culture)
-		{
-			decimal value = Get(row.Key);
-			if (row.IsSwitch)
-			{
-				return value != 0 ? "on" : "off";
-			}
-			string text = value.ToString("F" + row.Digits, culture);
-			return row.Unit == null ? text : text + " " + row.Unit;
-		}
-
 		IEnumerable<Row> RelevantRows
 		{
 			get { return Rows.Where(r => IsRelevant(r.Element)); }
@@ -358,7 +342,7 @@ namespace Brimerel.MethodEditor.Generic
 			{
 				if (Get(row.Key) != backup.Get(row.Key))
 				{
-					string text = string.Format(en, "{0} = {1} (was {2})", row.DisplayName, Format(row, en), backup.Format(row, en));
+					string text = string.Format(en, "{0} = {1} (was {2})", row.DisplayName, summaryHelper.FormatValue(view, row.Key, Get(row.Key)), summaryHelper.FormatValue(view, row.Key, backup.Get(row.Key)));
 					items.Add(new Cfr21Entry(Cfr21Entry.Type.MethodSettingsModified, text, InstrumentValues.GlobalScope));
 				}
 			}
@@ -367,12 +351,12 @@ namespace Brimerel.MethodEditor.Generic
 		/// <summary>Appends "Global settings" and one indented line per relevant value.</summary>
 		public void Summarize(StringBuilder builder, CultureInfo culture, SummaryMode summaryMode, int indentionLevel, IToolbox toolbox, GlobalSettingsView view)
 		{
-			culture = culture ?? CultureInfo.InvariantCulture;
+			var summaryHelper = new SummaryHelper(culture ?? CultureInfo.InvariantCulture, toolbox);
 			string indent = new string('\t', Math.Max(0, indentionLevel));
 			builder.Append(indent).AppendLine(InstrumentValues.GlobalScope);
 			foreach (var row in RelevantRows)
 			{
-				builder.Append(indent).Append('\t').Append(row.DisplayName).Append(": ").AppendLine(Format(row, culture));
+				builder.Append(indent).Append('\t').Append(row.DisplayName).Append(": ").AppendLine(summaryHelper.FormatValue(view, row.Key, Get(row.Key)));
 			}
 		}
 

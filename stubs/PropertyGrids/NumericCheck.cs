@@ -118,7 +118,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 			return MinimumSubstitutes.Split(';').Select(s => s.Trim()).ToList();
 		}
 
-		/// <summary>The text shown for a value.</summary>
+		/// <summary>The text shown for a value; a value at or below the minimum (a stored "auto") shows the minimum's text.</summary>
 		public string FormatValue(object owner, decimal? value, CultureInfo culture)
 		{
 			if (!value.HasValue)
@@ -133,7 +133,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 				}
 			}
 			var minimumTexts = GetMinimumSubstitutes();
-			if (minimumTexts.Count > 0 && minimumTexts[0].Length > 0 && value.Value == GetMinimum(owner))
+			if (minimumTexts.Count > 0 && minimumTexts[0].Length > 0 && value.Value <= GetMinimum(owner))
 			{
 				return minimumTexts[0];
 			}

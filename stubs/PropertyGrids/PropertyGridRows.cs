@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Brimerel.MethodEditor.Generic;
+using Brimerel.MethodEditor.Link.Toolbox;
 
 namespace Brimerel.MethodEditor.Link.PropertyGrids
 {
@@ -274,9 +275,16 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 			get { return Format(Value); }
 		}
 
-		/// <summary>The text shown for a value of this row.</summary>
+		/// <summary>
+		/// The text shown for a value of this row; a stored range is shown through the property's presenter.
+		/// The grid, the reports and the modification entries all take their texts from here.
+		/// </summary>
 		public string Format(object value)
 		{
+			if (value is IRange stored && typeof(IUiRange).IsAssignableFrom(Property.PropertyType) && Value is IUiRange presenter)
+			{
+				value = presenter.CreateFrom(stored);
+			}
 			if (value is IUiRange range)
 			{
 				return range.ToString(m_culture);

@@ -218,12 +218,11 @@ namespace Brimerel.MethodEditor.Generic.Reporter
 			value.Maximum = maximum;
 			value.Current = current;
 			value.Backup = backup;
-			Type viewType = view == null ? null : view.GetType();
-			value.CurrentText = Helper.FormatValue(view, viewType, propertyName, current, minimum, maximum);
-			value.BackupText = Helper.FormatValue(view, viewType, propertyName, backup, minimum, maximum);
+			value.CurrentText = Helper.FormatValue(view, propertyName, current);
+			value.BackupText = Helper.FormatValue(view, propertyName, backup);
 			SummaryHelper invariant = InvariantHelper;
-			value.CurrentInvariant = invariant.FormatValue(view, viewType, propertyName, current, minimum, maximum);
-			value.BackupInvariant = invariant.FormatValue(view, viewType, propertyName, backup, minimum, maximum);
+			value.CurrentInvariant = invariant.FormatValue(view, propertyName, current);
+			value.BackupInvariant = invariant.FormatValue(view, propertyName, backup);
 			value.IsModified = !AreEqual(current, backup, value.CurrentInvariant, value.BackupInvariant);
 			decimal number;
 			if (SummaryHelper.TryGetNumber(current, out number) && !(current is Enum) && !(current is bool))

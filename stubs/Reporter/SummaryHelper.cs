@@ -12,8 +12,6 @@ namespace Brimerel.MethodEditor.Generic
 
 	/// <summary>
 	/// Names and formats the values of view properties the way the property grid shows them, in one culture.
-	/// Reads the attributes of the view property by reflection only (DisplayName, NumericSelection,
-	/// NumericCheck, TypeConverter).
 	/// </summary>
 	public class SummaryHelper
 	{
@@ -53,114 +51,20 @@ namespace Brimerel.MethodEditor.Generic
 			return view == null ? propertyName : GetName(view.GetType(), propertyName);
 		}
 
-		/// <summary>Formats a value for the property of a view type (no limits known).</summary>
-		public string FormatValue(Type viewType, string propertyName, object value)
-		{
-			return FormatValue(null, viewType, propertyName, value, null, null);
-		}
-
-		/// <summary>Formats a value for the property of a view (instance limits and presenters are used).</summary>
+		/// <summary>
+		/// Formats a value as the grid row of the view's property shows it (GridRow.Format); a value
+		/// without such a property gets its plain text in this culture.
+		/// </summary>
 		public string FormatValue(object view, string propertyName, object value)
 		{
 			view = ViewOf(view);
-			return FormatValue(view, view == null ? null : view.GetType(), propertyName, value, null, null);
-		}
-
-		/// <summary>
-		/// Formats a value as the grid shows the property: NumericSelection texts, NumericCheck decimals,
-		/// format, units and substitutes, ranges "low-high", enums by name, the property's TypeConverter.
-		/// <paramref name="minimum"/> overrides the NumericCheck lower limit (for its minimum substitute); <paramref name="maximum"/> is not used for the text.
-		/// </summary>
-		public string FormatValue(object view, Type viewType, string propertyName, object value, decimal? minimum, decimal? maximum)
-		{
-			if (value == null)
-			{
-				return string.Empty;
-			}
-			PropertyInfo property = FindProperty(viewType, propertyName);
-			IList<CustomAttributeData> attributes = property == null ? new CustomAttributeData[0] : property.GetCustomAttributesData();
-
-			decimal number;
-			bool isNumber = TryGetNumber(value, out number);
-
-			// NumericSelection: fixed values with their own text.
-			if (isNumber)
-			{
-				foreach (CustomAttributeData selection in attributes.Where(a => IsAttribute(a, "NumericSelection")))
-				{
-					if (selection.ConstructorArguments.Count < 2)
-					{
-						continue;
-					}
-					decimal key;
-					string text = selection.ConstructorArguments[1].Value as string;
-					if (text != null && TryGetNumber(selection.ConstructorArguments[0].Value, out key) && key == number)
-					{
-						return string.Format(Culture, text, value is Enum ? (object)number : value);
-					}
-				}
-			}
-
-			// NumericCheck: decimals, format, units, substitutes.
-			CustomAttributeData check = attributes.FirstOrDefault(a => IsAttribute(a, "NumericCheck"));
-			if (isNumber && !(value is Enum) && !(value is bool) && check != null)
-			{
-				return FormatChecked(view, check, number, minimum);
-			}
-
-			if (value is Enum || value is string)
-			{
-				return value.ToString();
-			}
-
-			// Ranges: through the view's presenter when there is one, else "low-high".
-			IRange range = value as IRange;
-			if (range != null && view != null && property != null && typeof(IUiRange).IsAssignableFrom(property.PropertyType))
-			{
-				string text = FormatByPresenter(range, GetValue(view, property) as IUiRange);
-				if (text != null)
-				{
-					return text;
-				}
-			}
-			string rangeText;
-			if (TryFormatRange(value, out rangeText))
-			{
-				return rangeText;
-			}
-
-			// Explicit converter on the property.
+			PropertyInfo property = view == null ? null : FindProperty(view.GetType(), propertyName);
 			if (property != null)
 			{
-				var converterAttribute = property.GetCustomAttributes(typeof(TypeConverterAttribute), true).OfType<TypeConverterAttribute>().FirstOrDefault();
-				if (converterAttribute != null)
-				{
-					try
-					{
-						Type converterType = Type.GetType(converterAttribute.ConverterTypeName);
-						var converter = converterType == null ? null : Activator.CreateInstance(converterType) as TypeConverter;
-						if (converter != null && converter.CanConvertTo(typeof(string)))
-						{
-							string text = converter.ConvertToString(null, Culture, value);
-							if (text != null)
-							{
-								return text;
-							}
-						}
-					}
-					catch (Exception)
-					{
-						// Fall back to the plain text below.
-					}
-				}
-			}
-
-			if (isNumber && !(value is bool))
-			{
-				return FormatNumber(number);
+				return new GridRow(view, property, Culture, 0, false).Format(value);
 			}
 			IFormattable formattable = value as IFormattable;
-			return formattable != null ? formattable.ToString(null, Culture) : value.ToString();
+			return value == null ? string.Empty : formattable != null ? formattable.ToString(null, Culture) : value.ToString();
 		}
 
 		/// <summary>
@@ -175,34 +79,8 @@ namespace Brimerel.MethodEditor.Generic
 			{
 				return string.Empty;
 			}
-			string plain;
-			TryFormatRange(range, out plain);
-			original = plain;
-			string text = FormatByPresenter(range, uiRange);
-			if (text == null)
-			{
-				text = FormatValue(null, viewType, name, range, null, null);
-			}
-			return text;
-		}
-
-		/// <summary>"low-high" text of a range-like value (Start/End, or Low/High members); false when not a range.</summary>
-		public bool TryFormatRange(object value, out string text)
-		{
-			text = null;
-			if (value == null)
-			{
-				return false;
-			}
-			object start = GetMember(value, "Start") ?? GetMember(value, "Low");
-			object end = GetMember(value, "End") ?? GetMember(value, "High");
-			decimal low, high;
-			if (!TryGetNumber(start, out low) || !TryGetNumber(end, out high))
-			{
-				return false;
-			}
-			text = FormatNumber(low) + "-" + FormatNumber(high);
-			return true;
+			original = FormatNumber(range.Start) + "-" + FormatNumber(range.End);
+			return uiRange == null ? original : uiRange.CreateFrom(range).ToString(Culture);
 		}
 
 		/// <summary>A number without trailing zeros in this culture.</summary>
@@ -268,157 +146,6 @@ namespace Brimerel.MethodEditor.Generic
 		{
 			PrometheusAction node = viewOrNode as PrometheusAction;
 			return node != null ? node.PropertyContent : viewOrNode;
-		}
-
-		private string FormatChecked(object view, CustomAttributeData check, decimal number, decimal? minimum)
-		{
-			var arguments = check.ConstructorArguments;
-			decimal? min = minimum ?? (arguments.Count > 0 ? Resolve(view, arguments[0].Value) : null);
-			int decimals = 0;
-			decimal decimalsValue;
-			if (arguments.Count > 2 && TryGetNumber(arguments[2].Value, out decimalsValue))
-			{
-				decimals = Math.Max(0, Math.Min(10, (int)decimalsValue));
-			}
-			string units = Named(check, "Units");
-			string substitutes = Named(check, "Substitutes");
-			string minimumSubstitutes = Named(check, "MinimumSubstitutes");
-			string format = Named(check, "Format");
-
-			// "text=value;..." : a value with its own text.
-			if (!string.IsNullOrEmpty(substitutes))
-			{
-				foreach (string pair in substitutes.Split(';'))
-				{
-					int equal = pair.LastIndexOf('=');
-					decimal key;
-					if (equal > 0 && decimal.TryParse(pair.Substring(equal + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out key) && key == number)
-					{
-						return pair.Substring(0, equal);
-					}
-				}
-			}
-			// "auto;" : the text shown at (or below) the minimum.
-			if (!string.IsNullOrEmpty(minimumSubstitutes) && min.HasValue && number <= min.Value)
-			{
-				string text = minimumSubstitutes.Split(';').FirstOrDefault(s => s.Length != 0);
-				if (text != null)
-				{
-					return text;
-				}
-			}
-
-			string result;
-			if (format != null && format.StartsWith("e", StringComparison.OrdinalIgnoreCase))
-			{
-				string pattern = "0" + (decimals > 0 ? "." + new string('0', decimals) : string.Empty) + "e+0";
-				result = number.ToString(pattern, Culture);
-			}
-			else
-			{
-				result = number.ToString("F" + decimals.ToString(CultureInfo.InvariantCulture), Culture);
-			}
-			string unit = string.IsNullOrEmpty(units) ? null : units.Split(';')[0].Split('=')[0].Trim();
-			return string.IsNullOrEmpty(unit) ? result : result + " " + unit;
-		}
-
-		private static decimal? Resolve(object view, object limit)
-		{
-			decimal number;
-			if (TryGetNumber(limit, out number))
-			{
-				return number;
-			}
-			string name = limit as string;
-			if (view == null || string.IsNullOrEmpty(name))
-			{
-				return null;
-			}
-			object value = GetMember(view, name);
-			return TryGetNumber(value, out number) ? number : (decimal?)null;
-		}
-
-		private static string Named(CustomAttributeData attribute, string name)
-		{
-			foreach (CustomAttributeNamedArgument argument in attribute.NamedArguments)
-			{
-				if (argument.MemberName == name)
-				{
-					return argument.TypedValue.Value as string;
-				}
-			}
-			return null;
-		}
-
-		private static bool IsAttribute(CustomAttributeData attribute, string name)
-		{
-			string typeName = attribute.AttributeType.Name;
-			return typeName == name || typeName == name + "Attribute";
-		}
-
-		private string FormatByPresenter(IRange range, IUiRange presenter)
-		{
-			if (presenter == null)
-			{
-				return null;
-			}
-			try
-			{
-				IUiRange shown = presenter.CreateFrom(range);
-				if (shown == null)
-				{
-					return null;
-				}
-				string text = shown.ToString(Culture);
-				if (string.IsNullOrEmpty(text))
-				{
-					return null; // no text of its own: the caller formats "low-high"
-				}
-				return text;
-			}
-			catch (Exception)
-			{
-				return null;
-			}
-		}
-
-		private static object GetValue(object target, PropertyInfo property)
-		{
-			try
-			{
-				return property.GetGetMethod(true) == null ? null : property.GetValue(target, null);
-			}
-			catch (Exception)
-			{
-				return null;
-			}
-		}
-
-		private static object GetMember(object target, string name)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				PropertyInfo property = type.GetProperties(AnyInstance).FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
-				if (property != null)
-				{
-					return GetValue(target, property);
-				}
-				FieldInfo field = type.GetField(name, AnyInstance);
-				if (field != null)
-				{
-					return field.GetValue(target);
-				}
-			}
-			// Interface members implemented explicitly (e.g. IRange.Start).
-			foreach (Type face in target.GetType().GetInterfaces())
-			{
-				PropertyInfo property = face.GetProperty(name);
-				if (property != null && property.GetIndexParameters().Length == 0)
-				{
-					return GetValue(target, property);
-				}
-			}
-			return null;
 		}
 	}
 }
