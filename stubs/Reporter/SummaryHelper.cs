@@ -2,7 +2,6 @@
 namespace Brimerel.MethodEditor.Generic
 {
 	using System;
-	using System.Collections.Generic;
 	using System.ComponentModel;
 	using System.Globalization;
 	using System.Linq;
