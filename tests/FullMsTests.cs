@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Brimerel.MethodEditor.Generic;
 using Ceres.Example;
@@ -85,6 +86,12 @@ namespace Ceres.Tests
 			Assert.Contains("Scan range 1 | 150-1200", shown);
 			Assert.Contains("Scan range 2 | 300-800", shown);
 			Assert.Contains("Scan range 3 | 200-900", shown);
+
+			string path = TempFile();
+			host.Execute("save " + path);
+			File.Delete(path);
+			host.Execute("set Scan range 2 = 310-810");
+			Assert.Contains("Modified: Full MS.Full MS.Scan range 2 = 310-810 (was 300-800)", host.Execute("changes"));
 
 			host.Execute("set # Scan ranges = 1");
 			Assert.Empty(host.Selected.CompoundChildren);

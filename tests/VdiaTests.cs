@@ -54,7 +54,9 @@ namespace Ceres.Tests
 			string summary = host.Execute("summary");
 			Assert.Contains("variable DIA / vDIA isolation range 5 / 395-1000", summary);
 			Assert.Contains("variable DIA / Fixed first mass / 300.0 m/z", summary);
+			host.Execute("set vDIA isolation range 2 = 395-700");
 			string changes = host.Execute("changes");
+			Assert.Contains("Modified: Full MS - vDIA.variable DIA.vDIA isolation range 2 = 395-700 (was 395-1000)", changes);
 			Assert.Contains("Modified: Full MS - vDIA.variable DIA.# vDIA segments = 5 (was 2)", changes);
 			Assert.Contains("Added: Full MS - vDIA.variable DIA.vDIA isolation range 3 = 400-600", changes);
 			Assert.Equal("Full MS scan followed by 5 Data Independent Acquisitions", host.Selected.Get(DescriptionType.Caption));

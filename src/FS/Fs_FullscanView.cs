@@ -406,11 +406,10 @@ namespace Brimerel.MethodEditor.Ceres.FS
 			string displayName = String.Format(CultureInfo.InvariantCulture, "MassRange{0}", index + 2);
 
 			// When the range exists both now and in the backup, the current child's range is
-			// compared with the backup child's stored backup range, and no add or delete entry is
-			// written.
+			// compared with the backup child's saved range, and no add or delete entry is written.
 			if (null != first && null != second)
 			{
-				reporter.AddValue(this, displayName, first.MassRange, second.MassRangeBackup);
+				reporter.AddValue(this, displayName, first.MassRange, second.MassRange);
 				return;
 			}
 

@@ -14,7 +14,7 @@ namespace Brimerel.MethodEditor.Generic
 {
 	public abstract partial class PrometheusAction : IAction, IDisposable, ICloneable
 	{
-		private readonly Dictionary<PrometheusElements, object> m_values = new Dictionary<PrometheusElements, object>();
+		private Dictionary<PrometheusElements, object> m_values = new Dictionary<PrometheusElements, object>();
 		private Dictionary<PrometheusElements, object> m_backup = new Dictionary<PrometheusElements, object>();
 		private readonly SignallingList<IAction> m_children = new SignallingList<IAction>();
 		private readonly SignallingList<IAction> m_compoundChildren = new SignallingList<IAction>();
@@ -424,9 +424,28 @@ namespace Brimerel.MethodEditor.Generic
 		public void ResetModified()
 		{
 			EnsureNew();
-			m_backup = m_values.ToDictionary(pair => pair.Key, pair => pair.Value is Range ? ((Range)pair.Value).Copy() : pair.Value);
+			m_backup = CopyOfValues();
 			m_childrenBackup = m_children.ToList();
-			m_compoundChildrenBackup = m_compoundChildren.ToList();
+			m_compoundChildrenBackup = m_compoundChildren.OfType<PrometheusAction>().Select(child => (IAction)child.Snapshot()).ToList();
+		}
+
+		private Dictionary<PrometheusElements, object> CopyOfValues()
+		{
+			return m_values.ToDictionary(pair => pair.Key, pair => pair.Value is Range ? ((Range)pair.Value).Copy() : pair.Value);
+		}
+
+		/// <summary>
+		/// This node as it is now, kept in a master's CompoundChildrenBackup: it holds a copy of the
+		/// current values and shares the node's own last backup; it raises no events.
+		/// </summary>
+		private PrometheusAction Snapshot()
+		{
+			EnsureNew();
+			PrometheusAction snapshot = (PrometheusAction)MemberwiseClone();
+			snapshot.m_values = CopyOfValues();
+			snapshot.ContentChanged = null;
+			snapshot.Disposing = null;
+			return snapshot;
 		}
 
 		/// <summary>
