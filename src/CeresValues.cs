@@ -251,6 +251,7 @@ namespace Brimerel.MethodEditor.Ceres
 			// otherwise replace it.
 			var backup = new CeresValues(SystemTemplatePath, InstrumentProperties);
 			backup.CopyTo(this);
+			backup.Dispose();
 			m_toolbox = tb;
 			SetFeatureLoadSets(values);
 			// Licenses are checked after the feature load sets are restored and before the global

@@ -74,9 +74,8 @@ namespace Brimerel.MethodEditor.Ceres.AIF
         public override object Clone()
         {
             var r = base.Clone();
-            // Links the instance this method runs on, not the returned clone, to its current
-            // parent of this type.
-            LinkCloneSource();
+            // Links the returned clone to its current parent of this type.
+            ((PlainAif_Aif)r).LinkCloneSource();
             return r;
         }
 

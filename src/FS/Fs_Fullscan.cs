@@ -105,9 +105,9 @@ namespace Brimerel.MethodEditor.Ceres.FS
 		public override object Clone()
 		{
 			object clone = base.Clone();
-			// Link after base.Clone so that this node, and its follow-up and range children,
+			// Link after base.Clone so that the clone, and its follow-up and range children,
 			// follow the parent it now has.
-			LinkCloneSource();
+			((Fs_Fullscan)clone).LinkCloneSource();
 
 			return clone;
 		}

@@ -65,8 +65,8 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
 		public override object Clone()
 		{
 			object result = base.Clone();
-			// The link is made on this instance after the base clone is taken.
-			LinkCloneSource();
+			// The link is made on the clone after it is taken.
+			((FsAif_Fullscan)result).LinkCloneSource();
 			return result;
 		}
 

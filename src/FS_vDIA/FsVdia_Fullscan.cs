@@ -68,7 +68,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 		public override object Clone()
 		{
 			object clone = base.Clone();
-			LinkCloneSource();
+			((FsVdia_Fullscan)clone).LinkCloneSource();
 			return clone;
 		}
 

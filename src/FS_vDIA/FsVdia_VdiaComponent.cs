@@ -92,7 +92,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
                 {
                     cloneSource = compoundMaster.CompoundChildren[0] as FsVdia_Vdia;
 
-                    if (cloneSource != this && cloneSource != null && cloneSource.GetType() == typeof(FsVdia_Vdia))
+                    if (cloneSource != this && cloneSource != null && !(cloneSource is FsVdia_VdiaComponent))
                     {
                         return cloneSource;
                     }
@@ -148,11 +148,13 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
                 {
                     UnlinkCloneSource();
                 }
+
+                return;
             }
 
             // UI level and upload are never copied. User role is copied only between two
             // components; from a plain FsVdia_Vdia it is kept.
-            if (master.GetType() == typeof(FsVdia_VdiaComponent))
+            if (master is FsVdia_VdiaComponent)
             {
                 PrometheusAction.CopyRelevantData(
                     master,

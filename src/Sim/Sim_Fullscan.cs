@@ -90,7 +90,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
     {
       object result = base.Clone();
 
-      LinkCloneSource();
+      ((Sim_Fullscan)result).LinkCloneSource();
 
       return result;
     }
