@@ -109,7 +109,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
         internal bool ShowSourceEnergy
         {
             // In-source CID is hidden at zero or unset unless the user is in demo role.
-            get { return ((SourceEnergy > 0) ? true : false) || m_parent.UserRole == UserRole.demo; }
+            get { return (SourceEnergy > 0) || m_parent.UserRole == UserRole.demo; }
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
         {
             // An unset source energy is shown as 0, which the grid displays as the minimum
             // substitute.
-            get { var retVat = m_parent.SourceEnergy; return retVat.HasValue ? retVat.Value : 0; }
+            get { var sourceEnergy = m_parent.SourceEnergy; return sourceEnergy.HasValue ? sourceEnergy.Value : 0; }
             set { m_parent.SourceEnergy = value; }
         }
 
@@ -164,7 +164,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
         /////*****************************************************************************************
 
         [Browsable(false)]
-        internal decimal DefaultValueHcd { get { return 30; } } // meta type AIF based NCE not yet supported
+        internal decimal DefaultValueHcd { get { return FsAif_Aif.DefaultNce; } } // meta type AIF based NCE not yet supported
 
         [Category("AIF")]
         [DisplayName("(N)CE / stepped (N)CE")]
@@ -187,7 +187,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
         {
             // The AGC target is hidden while it equals the default of 3000000, except in demo
             // role.
-            get { return ((m_parent.AgcTarget == m_parent.DefaultAgcTarget) ? false : true) || m_parent.UserRole == UserRole.demo; }
+            get { return (m_parent.AgcTarget != m_parent.DefaultAgcTarget) || m_parent.UserRole == UserRole.demo; }
         }
 
         [Category("AIF")]
@@ -218,7 +218,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
         internal bool ShowMaxInjectTime
         {
             // The inject time is hidden while it is at the "auto" minimum, except in demo role.
-            get { return ((MaxInjectTimeAif == MaxInjectTimeMinimum) && (m_parent.UserRole != UserRole.demo)) ? false : true; }
+            get { return !((MaxInjectTimeAif == MaxInjectTimeMinimum) && (m_parent.UserRole != UserRole.demo)); }
         }
 
         [Browsable(false)]
@@ -262,7 +262,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
         [Browsable(false)]
         internal bool ShowSpectrumDataType
         {
-            get { return ((m_parent.UserRole == UserRole.demo) || (SpectrumDataTypeAif != m_instrumentValues.SpectrumDataTypeDefault)) ? true : false; }
+            get { return (m_parent.UserRole == UserRole.demo) || (SpectrumDataTypeAif != m_instrumentValues.SpectrumDataTypeDefault); }
         }
 
         /// <summary>

@@ -129,7 +129,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
 		void CloneSource_ContentChanged(FsAif_Fullscan master)
 		{
 			// Initial in-source energy of a newly created AIF child.
-			const int stepSize = 3;
+			const int initialSourceEnergy = 3;
 
 			// A stale event from a former parent breaks the link instead of copying.
 			if (master == null || master != Parent)
@@ -153,7 +153,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
 				else
 				{
 					FsAif_Aif child = new FsAif_Aif(Toolbox, InstrumentValues);
-					child.SourceEnergy = stepSize;
+					child.SourceEnergy = initialSourceEnergy;
 					Toolbox.EstablishLink(this, child, true);
 				}
 			}
@@ -178,9 +178,9 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
 			if (Children != null)
 				foreach (IAction child in Children)
 				{
-					T childIm = child as T;
-					if (childIm != null)
-						return childIm;
+					T typedChild = child as T;
+					if (typedChild != null)
+						return typedChild;
 				}
 
 			return default(T);
@@ -190,7 +190,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
 		/// <summary>
 		/// True for any node whose parent is not of this type, including one with no parent.
 		/// </summary>
-		internal bool IsExperimentHead { get { return (Parent is FsAif_Fullscan) ? false : true; } }
+		internal bool IsExperimentHead { get { return !(Parent is FsAif_Fullscan); } }
 		internal int DefaultAgcTarget { get { return 1000000; } }
 		/// <summary>
 		/// Lowered by the epsilon so the minimum itself passes a range check and can be shown as
@@ -302,9 +302,9 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
 			get
 			{
 				if (IsExperimentHead)
-					return (IPrometheusActionView)m_view;
+					return m_view;
 				else
-					return (IPrometheusActionView)null;
+					return null;
 			}
 		}
 

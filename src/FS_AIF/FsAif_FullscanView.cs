@@ -62,7 +62,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_AIF
 		}
 
 		[Browsable(false)]
-		internal bool ShowSourceEnergy { get { return ((decimal?)SourceEnergy > new decimal(0)) || (m_parent.UserRole == UserRole.Development); } }
+		internal bool ShowSourceEnergy { get { return (SourceEnergy > 0) || (m_parent.UserRole == UserRole.Development); } }
 		[Category(FsAif_FullscanView.GEN)]
 		[DisplayName("In-source CID")]
 		[DescriptionName("In-source CID", typeof(CeresDescriptions))]

@@ -406,13 +406,13 @@ namespace Brimerel.MethodEditor.Ceres.PRM
 			if ((desired & Cfr21Entry.Type.Output) != 0)
 			{
 				// If no Inclusion-List is given warn the user that he won't get any PRM spectra.
-				ITableInclusion ion = Toolbox.FindUp<IMethod>(this).FindLeaf<ITableInclusion>();
+				ITableInclusion inclusionTable = Toolbox.FindUp<IMethod>(this).FindLeaf<ITableInclusion>();
 
-				if (ion != null)
+				if (inclusionTable != null)
 				{
 					// With no inclusion table at all no warning is added; only an existing but
 					// empty table triggers it.
-					if (ion.DataRows < 1)
+					if (inclusionTable.DataRows < 1)
 					{
 						items.Add(new Cfr21Entry(Cfr21Entry.Type.Output, "Inclusion list is empty", Get(DescriptionType.Summary)));
 					}
@@ -469,16 +469,16 @@ namespace Brimerel.MethodEditor.Ceres.PRM
 
 		public override bool CanLinkTo(IAction parentCandidate)
 		{
-			Prm_Fullscan parentMemory = parentCandidate as Prm_Fullscan;
+			Prm_Fullscan parent = parentCandidate as Prm_Fullscan;
 
 			// Don't link where a 'Master' Scan is missing or
 			// where a 'Master' Scan is already present
 
-			if (parentMemory != null)
+			if (parent != null)
 			{
 				// A scan may link under another only if that one is a head and has no copy yet,
 				// keeping pairs to exactly two scans.
-				return parentMemory.IsExperimentHead && (parentMemory.PolarityCopy == null);
+				return parent.IsExperimentHead && (parent.PolarityCopy == null);
 			}
 
 			return base.CanLinkTo(parentCandidate);
@@ -491,13 +491,13 @@ namespace Brimerel.MethodEditor.Ceres.PRM
 				return false;
 			}
 
-			Prm_Fullscan slaveMemory = orphan as Prm_Fullscan;
+			Prm_Fullscan other = orphan as Prm_Fullscan;
 
-			if (slaveMemory != null)
+			if (other != null)
 			{
 				// Neither side may already have a polarity copy
 
-				if (PolarityCopy != null || slaveMemory.PolarityCopy != null)
+				if (PolarityCopy != null || other.PolarityCopy != null)
 				{
 					return false;
 				}

@@ -143,7 +143,7 @@ namespace Brimerel.MethodEditor.Ceres.PRM
 		[NumericSelection(70000, "{0:N0}")]
 		public decimal Resolution
 		{
-			get { return (decimal)m_parent.Resolution; }
+			get { return m_parent.Resolution; }
 			// The grid works in decimal; the instrument value is an int, so fractions are
 			// truncated.
 			set { m_parent.Resolution = (int)value; }
@@ -162,7 +162,7 @@ namespace Brimerel.MethodEditor.Ceres.PRM
 		[Browsable(false)]
 		public decimal IsolationWindowMaximum
 		{
-			get { return ((CeresValues)m_parent.InstrumentValues).IsolationWindowExtendedMaximum; }
+			get { return m_instrumentValues.IsolationWindowExtendedMaximum; }
 		}
 
 		[Category(MS2)]
