@@ -137,7 +137,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
         }
 
         [Browsable(false)]
-        internal decimal DefaultValueHcd => 30;
+        internal decimal DefaultValueHcd => Fs_Confirmation.DefaultNce;
 
         [DisplayName("(N)CE / stepped (N)CE"), DescriptionName("(N)CE / stepped (N)CE", typeof(CeresDescriptions))]
         [Lend(typeof(Fs_FullscanView), ParentCollect = true)]
@@ -208,7 +208,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
             // never exceeds target. For example, a target of 5e4 with a minimum of 1e5 leaves a
             // minimum of 5e4. Raising the target leaves the minimum unchanged. The old minimum has
             // to be read before the target is written.
-            set { var maDom = m_parent.MinimumAgcTarget; m_parent.AgcTarget = value; m_parent.MinimumAgcTarget = Math.Min(value, maDom); }
+            set { var oldMinimum = m_parent.MinimumAgcTarget; m_parent.AgcTarget = value; m_parent.MinimumAgcTarget = Math.Min(value, oldMinimum); }
         }
 
         [Browsable(false)]
@@ -280,7 +280,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
         /// limit.
         /// </summary>
         [Browsable(false)]
-        public decimal IntensityThresholdMaximum => new decimal(-1, -1, -1, false, 0);
+        public decimal IntensityThresholdMaximum => decimal.MaxValue;
 
         [DisplayName("Intensity threshold"), DescriptionName("Intensity threshold", typeof(CeresDescriptions))]
         [Lend(typeof(Fs_FullscanView), ParentCollect = true)]
@@ -295,15 +295,15 @@ namespace Brimerel.MethodEditor.Ceres.FS
             // 1/100*1e5/50*1000 = 20000.
             get
             {
-                decimal ru = m_parent.UnderfillRatio;
-                decimal ag = AgcTargetConfirmation;
-                decimal it = MaxInjectTimeConfirmation;
+                decimal underfillRatio = m_parent.UnderfillRatio;
+                decimal agcTarget = AgcTargetConfirmation;
+                decimal maxInjectTime = MaxInjectTimeConfirmation;
                 // A zero ratio yields 0. A negative ratio, or a non-positive IT with a non-zero
                 // ratio, yields -1, which is shown as "auto". This check also keeps the division
                 // from seeing a zero IT.
-                if (ru <= 0 || it <= 0)
-                    return ru == 0 ? 0 : -1;
-                return ru / 100 * ag / it * 1000;
+                if (underfillRatio <= 0 || maxInjectTime <= 0)
+                    return underfillRatio == 0 ? 0 : -1;
+                return underfillRatio / 100 * agcTarget / maxInjectTime * 1000;
             }
         }
 

@@ -48,7 +48,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
          m_view = new Fs_ConfirmationView (this);
          m_view.Recheck ();
          ContentChanged += Fs_Confirmation_ContentChanged;
-         ((IChanged) IsolationRange).Changed += Range_Changed;
+         IsolationRange.Changed += Range_Changed;
          }
 
 
@@ -64,7 +64,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
             // Handler removal errors are swallowed so disposal always reaches base.Dispose.
             try
                {
-               ((IChanged) IsolationRange).Changed -= Range_Changed;
+               IsolationRange.Changed -= Range_Changed;
                ContentChanged -= Fs_Confirmation_ContentChanged;
                }
             catch
@@ -120,21 +120,21 @@ namespace Brimerel.MethodEditor.Ceres.FS
             myExperiment = myExperiment.Parent as Fs_Fullscan;
             if (myExperiment != null)
                {
-               Fs_Confirmation foreignCore = myExperiment.Confirmation;
+               Fs_Confirmation confirmation = myExperiment.Confirmation;
                // If the grandparent's confirmation is this very object there is nothing to mirror,
                // and linking would make the instance follow its own changes.
-               if (foreignCore == this)
+               if (confirmation == this)
                   return;
                // Am I really the confirmation of the FS experiment which is my parent?
                // Did I really mate my complementary part?
-               if (foreignCore != null && !InDeserialization)
+               if (confirmation != null && !InDeserialization)
                   {
-                  foreignCore.Disposing += CloneSource_Disposing;
-                  foreignCore.ContentChanged += CloneSource_ContentChanged;
-                  m_cloneSource = foreignCore;
+                  confirmation.Disposing += CloneSource_Disposing;
+                  confirmation.ContentChanged += CloneSource_ContentChanged;
+                  m_cloneSource = confirmation;
                   // Pulls the source's current settings at once instead of waiting for its next
                   // change, so a fresh link starts in sync.
-                  CloneSource_ContentChanged (foreignCore);
+                  CloneSource_ContentChanged (confirmation);
                   }
                }
             }

@@ -120,20 +120,20 @@ namespace Brimerel.MethodEditor.Ceres.FS
 
     void CloneSource_ContentChanged( Fs_Discovery master )
     {
-      Fs_Discovery sceduleMaster = null;
+      Fs_Discovery cloneSource = null;
       Fs_Fullscan parent = Parent as Fs_Fullscan;
       if (parent != null)
       {
         parent = parent.Parent as Fs_Fullscan;
         if (parent != null)
         {
-          sceduleMaster = parent.Discovery;
+          cloneSource = parent.Discovery;
         }
       }
 
       // Unlinks when the sender is no longer the discovery of the grandparent full scan, for
       // example after the tree was rearranged, so a stale source stops driving this node.
-      if( master == null || master != sceduleMaster )
+      if( master == null || master != cloneSource )
       {
         UnlinkCloneSource();
       }

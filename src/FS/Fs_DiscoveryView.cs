@@ -105,7 +105,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
             {
                 // The scan keeps resolution as an int, so the decimal from the grid is truncated
                 // on write; the offered selections are whole numbers.
-                return (decimal) m_parent.Resolution;
+                return m_parent.Resolution;
             }
             set
             {
@@ -205,9 +205,9 @@ namespace Brimerel.MethodEditor.Ceres.FS
         {
             get
             {
-                // Fixed 30 used as the indirect default for the HCD collision energy row; changing
+                // The default NCE is the indirect default for the HCD collision energy row; changing
                 // it changes the default offered for new entries.
-                return 30m;
+                return Fs_Discovery.DefaultNce;
             }
         }
 
@@ -513,7 +513,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
                 // time, gives -1, shown as "auto"; this guard also prevents division by zero.
                 if ((underfillRatio <= 0) || (maxInjectTime <= 0))
                 {
-                    return (decimal) ((underfillRatio == 0) ? 0 : -1);
+                    return (underfillRatio == 0) ? 0 : -1;
                 }
                 else
                 {
@@ -641,7 +641,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
             get
             {
                 // Isotope exclusion on, stored as 1, is the default for non-engineers.
-                return ExcludeIsotopesDiscovery != 1 || m_parent.UserRole == UserRole.Engineer;
+                return ExcludeIsotopesDiscovery != Fs_Discovery.DefaultExcludeIsotopes || m_parent.UserRole == UserRole.Engineer;
             }
         }
         [Category("dd-MS² Discovery")]

@@ -35,7 +35,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
 			// and the nodes tied to it.
 			m_view = new Fs_FullscanView(this);
 
-			((IChanged)MassRange).Changed += MassRange_Changed;
+			MassRange.Changed += MassRange_Changed;
 		}
 
 		protected override void Dispose(bool disposeEvenManagedStuff)
@@ -46,7 +46,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
 				// remaining releases or base.Dispose.
 				try
 				{
-					((IChanged)MassRange).Changed -= MassRange_Changed;
+					MassRange.Changed -= MassRange_Changed;
 				}
 				catch
 				{
@@ -326,23 +326,23 @@ namespace Brimerel.MethodEditor.Ceres.FS
 		/**
 		 * Get a child of a specific, given type.
 		 *
-		 * @param <Type>
+		 * @param <TChild>
 		 *            the type to look for
 		 *
 		 * @return the first child of this node of that type, if any; <code>null</code> otherwise
 		 */
-		private Type GetChild<Type>()
-			where Type: class, IAction
+		private TChild GetChild<TChild>()
+			where TChild: class, IAction
 		{
 			if (Children != null)
 			{
 				foreach (IAction child in Children)
 				{
-					Type tChild = child as Type;
+					TChild match = child as TChild;
 
-					if (tChild != null)
+					if (match != null)
 					{
-						return tChild;
+						return match;
 					}
 				}
 			}
@@ -444,13 +444,11 @@ namespace Brimerel.MethodEditor.Ceres.FS
 							existing = Discovery;
 						}
 
-						CeresAction current = existing;
-
 						if (value == 0)
 						{
-							if (current != null)
+							if (existing != null)
 							{
-								Toolbox.Destroy(current);
+								Toolbox.Destroy(existing);
 							}
 						}
 						else
@@ -466,17 +464,17 @@ namespace Brimerel.MethodEditor.Ceres.FS
 								inserted = CreateDiscovery();
 							}
 
-							if (current != null)
+							if (existing != null)
 							{
-								PrometheusElements elements = current.Relevant & inserted.Relevant;
+								PrometheusElements elements = existing.Relevant & inserted.Relevant;
 
 								// Settings shared by both follow-up types are carried over, except
 								// the elements in this mask.
 								elements &= ~(PrometheusElements)0x50200101L;
 
-								PrometheusAction.CopyRelevantData(current, inserted, elements);
+								PrometheusAction.CopyRelevantData(existing, inserted, elements);
 
-								Toolbox.Destroy(current);
+								Toolbox.Destroy(existing);
 							}
 
 							Toolbox.EstablishLink(this, inserted, false);
@@ -985,7 +983,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
 				AgcTarget = DefaultAgcTarget;
 				// A value of -1 goes through to MaxInjectTimeAuto.
 				MaxInjectTime = -1;
-				MassRange.Set(new decimal(120), new decimal(1000));
+				MassRange.Set(120m, 1000m);
 				IsolationRange.Set(MassRange);
 				Runtime.Set(0m, InstrumentValues.MethodTimeMaximum);
 

@@ -43,24 +43,24 @@ namespace Brimerel.MethodEditor.Ceres.FS
 		/// </summary>
 		private Fs_Fullscan GetCurrentCloneSource()
 		{
-			Fs_Fullscan tmp = CompoundMaster as Fs_Fullscan;
+			Fs_Fullscan master = CompoundMaster as Fs_Fullscan;
 
-			if ((tmp != null) && ( !tmp.Disposed ))
+			if ((master != null) && ( !master.Disposed ))
 			{
-				if (tmp.IsExperimentHead)
+				if (master.IsExperimentHead)
 				{
-					if (!tmp.Disposed)
+					if (!master.Disposed)
 					{
-						return tmp;
+						return master;
 					}
 				}
 				else
 				{
-					int index = tmp.CompoundChildren.IndexOf(this);
+					int index = master.CompoundChildren.IndexOf(this);
 
 					if (index >= 0)
 					{
-						Fs_Fullscan head = tmp.Parent as Fs_Fullscan;
+						Fs_Fullscan head = master.Parent as Fs_Fullscan;
 
 						if ((head != null) && ( head.IsExperimentHead ) && ( !head.Disposed ) && ( head.CompoundChildren.Count > index ))
 						{

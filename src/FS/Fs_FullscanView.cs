@@ -86,8 +86,8 @@ namespace Brimerel.MethodEditor.Ceres.FS
         {
             // 0 means no follow-up scan, 1 means confirmation and 2 means discovery, matching the
             // NumericSelection entries.
-            get { return (int)m_parent.MsMsConfirmation; }
-            set { m_parent.MsMsConfirmation = (int)value; }
+            get { return m_parent.MsMsConfirmation; }
+            set { m_parent.MsMsConfirmation = value; }
         }
 
         [Browsable(false)]
@@ -109,10 +109,9 @@ namespace Brimerel.MethodEditor.Ceres.FS
         {
             get
             {
-                decimal? value = m_parent.SourceEnergy;
                 // A missing energy is shown as 0, which MinimumSubstitutes displays as "―". The
                 // null test in ShowSourceEnergy therefore never sees null from this getter.
-                return value.HasValue ? value.GetValueOrDefault() : 0m;
+                return m_parent.SourceEnergy ?? 0m;
             } 
             set { m_parent.SourceEnergy = value;}
         }
@@ -395,51 +394,51 @@ namespace Brimerel.MethodEditor.Ceres.FS
 			// Index is 0-based over the children, so index 0 is the second scan range.
 			// ElementAtOrDefault yields null past the end of either list, which is how an added or
 			// removed range shows up.
-			CeresAction first = m_parent.CompoundChildren.ElementAtOrDefault(index) as CeresAction;
-			CeresAction second = m_parent.CompoundChildrenBackup.ElementAtOrDefault(index) as CeresAction;
-			if (null == first && null == second)
+			CeresAction child = m_parent.CompoundChildren.ElementAtOrDefault(index) as CeresAction;
+			CeresAction backup = m_parent.CompoundChildrenBackup.ElementAtOrDefault(index) as CeresAction;
+			if (null == child && null == backup)
 			{
 				return; // No data available for either of the children.
 			}
 			// The name is formed as index + 2 so that it matches the property names MassRange2
 			// through MassRange8; index 0 gives "MassRange2".
-			string displayName = String.Format(CultureInfo.InvariantCulture, "MassRange{0}", index + 2);
+			string propertyName = String.Format(CultureInfo.InvariantCulture, "MassRange{0}", index + 2);
 
 			// When the range exists both now and in the backup, the current child's range is
 			// compared with the backup child's saved range, and no add or delete entry is written.
-			if (null != first && null != second)
+			if (null != child && null != backup)
 			{
-				reporter.AddValue(this, displayName, first.MassRange, second.MassRange);
+				reporter.AddValue(this, propertyName, child.MassRange, backup.MassRange);
 				return;
 			}
 
-			// 1 Add or remove
+			// Add or remove
 			if (reporter.IsCfr21Reporter)
 			{
 				// We need this for CFR21 output only.
-				string reference = m_parent.Get(DescriptionType.DisplayName) + "." + FS + "." + reporter.GetDisplayName(this, displayName);
-				IList<Cfr21Entry> layer = (reporter as Cfr21Reporter).CfrList;
-				if (null == first)
+				string reference = m_parent.Get(DescriptionType.DisplayName) + "." + FS + "." + reporter.GetDisplayName(this, propertyName);
+				IList<Cfr21Entry> cfrList = (reporter as Cfr21Reporter).CfrList;
+				if (null == child)
 				{
 					// child was removed.
-					layer.Add(new Cfr21Entry(Cfr21Entry.CauseDeleted, reference));
+					cfrList.Add(new Cfr21Entry(Cfr21Entry.CauseDeleted, reference));
 					return;
 				}
-				if (null == second)
+				if (null == backup)
 				{
 					string originalValue;
 					// originalValue is required by the out parameter and is not used here. The new
 					// range text is formatted with invariant culture.
-					string content = m_parent.SummaryHelperInvariant.GetCfr21Text(first.MassRange, this.MassRange, this.GetType(), displayName, out originalValue);
+					string content = m_parent.SummaryHelperInvariant.GetCfr21Text(child.MassRange, this.MassRange, this.GetType(), propertyName, out originalValue);
 					// child was added.
-					layer.Add(new Cfr21Entry(Cfr21Entry.CauseAdded, reference, content));
+					cfrList.Add(new Cfr21Entry(Cfr21Entry.CauseAdded, reference, content));
 					return;
 				}
 			}
-			else if (null != first)
+			else if (null != child)
 			{
 				// child is old or changed (CFR21 output will be produced by the child itself).
-				reporter.AddValue(this, displayName, first.MassRange, first.MassRangeBackup);
+				reporter.AddValue(this, propertyName, child.MassRange, child.MassRangeBackup);
 			}
 		}
 
@@ -448,14 +447,14 @@ namespace Brimerel.MethodEditor.Ceres.FS
 			// Find confirmation and possibly discovery
 			Fs_Confirmation conf = null;
 			Fs_Discovery disco = null;
-			foreach (IAction iAction in m_parent.Children)
+			foreach (IAction child in m_parent.Children)
 			{
-				conf = iAction as Fs_Confirmation;
+				conf = child as Fs_Confirmation;
 				if (conf != null)
 				{
 					break;
 				}
-				disco = iAction as Fs_Discovery;
+				disco = child as Fs_Discovery;
 				if (disco != null)
 				{
 					break;
