@@ -55,23 +55,23 @@ namespace Brimerel.MethodEditor.Ceres.Sim
         // Unlinks before the images are released, so a disposing master no longer reaches this
         // object.
         UnlinkCloneSource();
-        Image standardMemory;
+        Image image;
         try
         {
-          standardMemory = m_standardImage;
+          image = m_standardImage;
           m_standardImage = null;
 
-          if (standardMemory != null)
-            standardMemory.Dispose();
+          if (image != null)
+            image.Dispose();
         }
         catch { } // fall thru
         try
         {
-          standardMemory = m_confirmationImage;
+          image = m_confirmationImage;
           m_confirmationImage = null;
 
-          if (standardMemory != null)
-            standardMemory.Dispose();
+          if (image != null)
+            image.Dispose();
         }
         catch { } // fall thru
       }
@@ -107,15 +107,15 @@ namespace Brimerel.MethodEditor.Ceres.Sim
       {
         // The field is cleared before unsubscribing, so re-entrant calls see no link and do
         // nothing.
-        Sim_Fullscan hold = m_cloneSource;
+        Sim_Fullscan cloneSource = m_cloneSource;
         m_cloneSource = null;
 
-        if (hold != null)
+        if (cloneSource != null)
         {
           try
           {
-            hold.Disposing -= CloneSource_Disposing;
-            hold.ContentChanged -= CloneSource_ContentChanged;
+            cloneSource.Disposing -= CloneSource_Disposing;
+            cloneSource.ContentChanged -= CloneSource_ContentChanged;
           }
           catch {}
         }
@@ -235,32 +235,32 @@ namespace Brimerel.MethodEditor.Ceres.Sim
               var item = CreateMsMs();
               Toolbox.EstablishLink(this, item, false);
 
-              var polarity = PolarityCopy;
+              var polarityCopy = PolarityCopy;
 
-              if (polarity != null)
+              if (polarityCopy != null)
               {
-                int index = Children.IndexOf(polarity);
+                int index = Children.IndexOf(polarityCopy);
 
                 if (index >= 0)
                 {
-                  int[] new_index = new int[Children.Count];
+                  int[] permutation = new int[Children.Count];
 
                   // The polarity copy goes last: the new MsMs child is moved ahead of it, so the
                   // order becomes MsMs, then polarity copy.
-                  new_index[new_index.Length - 1] = index;
+                  permutation[permutation.Length - 1] = index;
 
                   int write = 0;
                   // Fills the remaining slots with every other old index, skipping the polarity
                   // copy's index; e.g. index 0, count 3 gives {1, 2, 0}.
-                  for (int read = 0; read < new_index.Length - 1; ++read)
+                  for (int read = 0; read < permutation.Length - 1; ++read)
                   {
                     if (write == index)
                       ++write;
-                    new_index[read] = write;
+                    permutation[read] = write;
                     ++write;
                   }
 
-                  Children.Rearrange(new_index);
+                  Children.Rearrange(permutation);
                 }
               }
             }
@@ -404,7 +404,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
       set
       {
         // Only the head accepts switching changes; a copy takes its polarity from its master.
-        if (IsExperimentHead == false)
+        if (!IsExperimentHead)
           return;
 
         switch(value)
@@ -563,7 +563,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
               }
             }
 
-            decimal ratio = (decimal)InstrumentValues.MassRangeRatioMaximum;
+            decimal ratio = InstrumentValues.MassRangeRatioMaximum;
 
             if (min < max)
             {
@@ -611,7 +611,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
       {
         // Re-linking happens only on a real parent change, so setting the same parent keeps
         // existing subscriptions.
-        if (ReferenceEquals(Parent, value) == false)
+        if (!ReferenceEquals(Parent, value))
         {
           UnlinkCloneSource();
 
@@ -629,11 +629,11 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 
     public override bool CanLinkTo(IAction parentCandidate)
     {
-      var cast = parentCandidate as Sim_Fullscan;
+      var fullscan = parentCandidate as Sim_Fullscan;
       // A copy may attach only to a head that has no copy yet, so nesting is at most one level
       // deep.
-      if (cast != null)
-        return (cast.IsExperimentHead && cast.PolarityCopy == null);
+      if (fullscan != null)
+        return (fullscan.IsExperimentHead && fullscan.PolarityCopy == null);
       return base.CanLinkTo(parentCandidate);
     }
 
@@ -642,11 +642,11 @@ namespace Brimerel.MethodEditor.Ceres.Sim
       if (orphan == null)
         return false;
 
-      var casted = orphan as Sim_Fullscan;
-      if (casted != null)
+      var fullscan = orphan as Sim_Fullscan;
+      if (fullscan != null)
       {
         // Refused if either side already has a copy, so a head never holds two polarity copies.
-        if (PolarityCopy != null || casted.PolarityCopy != null)
+        if (PolarityCopy != null || fullscan.PolarityCopy != null)
           return false;
 
         return true;

@@ -86,10 +86,10 @@ namespace Brimerel.MethodEditor.Ceres.Sim
         [Browsable(false)]
         internal bool ShowSourceEnergy {
             get {
-                var temp = this.SourceEnergy;
+                var sourceEnergy = this.SourceEnergy;
                 // The getter of SourceEnergy maps null to zero, so the HasValue test only guards
                 // the comparison.
-                return (temp.HasValue && temp > decimal.Zero) || this.m_parent.UserRole == UserRole.Developer;
+                return (sourceEnergy.HasValue && sourceEnergy > decimal.Zero) || this.m_parent.UserRole == UserRole.Developer;
             }
         }
 
@@ -355,7 +355,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
         [Browsable(false)]
         internal bool ShowSpectrumDataType {
             get {
-                return this.m_parent.UserRole == UserRole.Developer || !(this.SpectrumDataType == this.m_instrumentValues.SpectrumDataTypeDefault);
+                return this.m_parent.UserRole == UserRole.Developer || this.SpectrumDataType != this.m_instrumentValues.SpectrumDataTypeDefault;
             }
         }
 

@@ -107,14 +107,14 @@ namespace Brimerel.MethodEditor.Ceres.Sim
             // removal sees no source.
             if (m_cloneSource != null)
             {
-                Sim_MsMs tmp = m_cloneSource;
+                Sim_MsMs cloneSource = m_cloneSource;
                 m_cloneSource = null;
-                if (tmp != null)
+                if (cloneSource != null)
                 {
                     try
                     {
-                        tmp.Disposing -= new EventHandler(CloneSource_Disposing);
-                        tmp.ContentChanged -= new EventHandler(CloneSource_ContentChanged);
+                        cloneSource.Disposing -= new EventHandler(CloneSource_Disposing);
+                        cloneSource.ContentChanged -= new EventHandler(CloneSource_ContentChanged);
                     }
                     catch
                     {
@@ -183,14 +183,14 @@ namespace Brimerel.MethodEditor.Ceres.Sim
         {
             #region Figure out if we're dd-MS2 and if we clone the right action
 
-            Sim_MsMs master0 = null;
-            Sim_Fullscan current = Parent as Sim_Fullscan;
-            if (current != null)
+            Sim_MsMs expectedMaster = null;
+            Sim_Fullscan fullscan = Parent as Sim_Fullscan;
+            if (fullscan != null)
             {
-                current = current.Parent as Sim_Fullscan;
-                if (current != null)
+                fullscan = fullscan.Parent as Sim_Fullscan;
+                if (fullscan != null)
                 {
-                    master0 = current.MsMs;
+                    expectedMaster = fullscan.MsMs;
                 }
             }
 
@@ -198,7 +198,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 
             // The sender must still be the master found two levels up. Otherwise the link is stale
             // and gets dropped.
-            if (master == null || master != master0)
+            if (master == null || master != expectedMaster)
             {
                 UnlinkCloneSource();
             }
@@ -572,12 +572,12 @@ namespace Brimerel.MethodEditor.Ceres.Sim
         {
             base.SerializationPrepare(counter);
 
-            var tmp = Parent as Sim_Fullscan;
-            if (tmp != null)
+            var fullscan = Parent as Sim_Fullscan;
+            if (fullscan != null)
             {
                 // Records the parent's master ID, so the relation between master and dependent
                 // scans survives serialization.
-                DdMasterId = tmp.MasterId;
+                DdMasterId = fullscan.MasterId;
             }
         }
 

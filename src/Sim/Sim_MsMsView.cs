@@ -244,7 +244,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 			{
 				// This is the default HCD collision energy used through DefaultValueFor. The
 				// editor resets the property to it.
-				return 30;
+				return Sim_MsMs.DefaultNce;
 			}
 		}
 
@@ -403,12 +403,12 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 				// on: the minimum never exceeds the target. Lowering the target from 100000 to
 				// 50000 turns a minimum of 80000 into 50000, while a minimum of 20000 stays as it
 				// is.
-				int oldAgcTarget = this.parent.MinimumAgcTarget;
+				int oldMinimumAgcTarget = this.parent.MinimumAgcTarget;
 
 				this.parent.AgcTarget = value;
 
 				// NOTE: Make sure that the min agc target does not exceed the new agc target.
-				this.parent.MinimumAgcTarget = Math.Min(value, oldAgcTarget);
+				this.parent.MinimumAgcTarget = Math.Min(value, oldMinimumAgcTarget);
 			}
 		}
 
@@ -593,9 +593,8 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 		{
 			get
 			{
-				// The bits are all-ones with scale 0, which is decimal.MaxValue. The threshold
-				// therefore has no practical upper bound.
-				return new decimal(-1, -1, -1, false, 0);
+				// The threshold has no practical upper bound.
+				return decimal.MaxValue;
 			}
 		}
 
@@ -615,12 +614,12 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 			{
 				decimal fillRatio = this.parent.UnderfillRatio;
 				decimal agcTarget = this.AgcTargetMsMs;
-				decimal maxDynamicIT = this.MaxInjectTimeMsMs;
+				decimal maxInjectTime = this.MaxInjectTimeMsMs;
 				// The early return guards the division below. A time of zero or less divides by
 				// zero, so the threshold becomes 0 when there is no underfill ratio and -1
 				// otherwise. The -1 is the lower bound of the NumericCheck, so that value is shown
 				// as its "auto" substitute.
-				if (maxDynamicIT <= 0)
+				if (maxInjectTime <= 0)
 				{
 					return fillRatio <= 0 ? 0 : -1;
 				}
@@ -629,7 +628,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 				// 1 / 100 * 100000 / 50 * 1000 = 20000. The ratio is a percentage and the time is
 				// in milliseconds, which is why the result is divided by 100 and multiplied by
 				// 1000.
-				return fillRatio / 100 * agcTarget / maxDynamicIT * 1000;
+				return fillRatio / 100 * agcTarget / maxInjectTime * 1000;
 			}
 		}
 
@@ -765,7 +764,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
 			get
 			{
 				// The row is shown when the data type differs from the instrument default.
-				return this.parent.UserRole == UserRole.Admin || !(this.SpectrumDataTypeMsMs == this.instrumentValues.SpectrumDataTypeDefault);
+				return this.parent.UserRole == UserRole.Admin || this.SpectrumDataTypeMsMs != this.instrumentValues.SpectrumDataTypeDefault;
 			}
 		}
 
