@@ -96,12 +96,12 @@ namespace Brimerel.MethodEditor.Ceres
                 return true;
             if (parentCandidate.Children.Count == 2)
                 return false;
-            var ldaSegment = parentCandidate.Children[0] as CeresAction;
-            if (ldaSegment is null)
+            var firstChild = parentCandidate.Children[0] as CeresAction;
+            if (firstChild is null)
                 return false;
             // With exactly one existing child, that child must be a CeresAction and this action
             // must accept it as its predecessor.
-            return AcceptAsPredecessor(ldaSegment);
+            return AcceptAsPredecessor(firstChild);
         }
     }
 }

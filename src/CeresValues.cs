@@ -136,11 +136,11 @@ namespace Brimerel.MethodEditor.Ceres
 
 		public override decimal GetCollisionEnergyMinimum(Brimerel.MethodEditor.Link.CollisionEnergyMode mode)
 		{
-			return 10M;
+			return NormalizedCollisionEnergyMinimumConst;
 		}
 		public override decimal GetCollisionEnergyMaximum(Brimerel.MethodEditor.Link.CollisionEnergyMode mode)
 		{
-			return 200M;
+			return NormalizedCollisionEnergyMaximumConst;
 		}
 
 		/// <summary>
@@ -176,11 +176,9 @@ namespace Brimerel.MethodEditor.Ceres
 		{
 			get 
 			{
-                // Repeated flags OR to the same value. Combined with RelevantGlobalSettings, this
-                // makes the quadrupole and both filter global settings relevant.
+                // Combined with RelevantGlobalSettings, this makes the quadrupole and both filter
+                // global settings relevant.
                 return EditorElements.SegmentAcquisitionMulti
-                    | EditorElements.SegmentAcquisitionMulti
-                    | EditorElements.SegmentAcquisitionMulti
                     | EditorElements.SegmentData
                     | EditorElements.GlobalMsQuadrupole
                     | EditorElements.GlobalFilterGeneric
@@ -249,9 +247,9 @@ namespace Brimerel.MethodEditor.Ceres
 			// A freshly constructed instance resets every value to its default before the loaded
 			// settings are applied. The toolbox is saved and restored because the copy would
 			// otherwise replace it.
-			var backup = new CeresValues(SystemTemplatePath, InstrumentProperties);
-			backup.CopyTo(this);
-			backup.Dispose();
+			var defaults = new CeresValues(SystemTemplatePath, InstrumentProperties);
+			defaults.CopyTo(this);
+			defaults.Dispose();
 			m_toolbox = tb;
 			SetFeatureLoadSets(values);
 			// Licenses are checked after the feature load sets are restored and before the global
@@ -263,8 +261,6 @@ namespace Brimerel.MethodEditor.Ceres
 
 		public override void GetStorageState(int segmentNumber, Cfr21Entry.Type desired, IList<Cfr21Entry> items, Cfr21Entry.Type reset)
 		{
-			var en = CultureInfo.InvariantCulture;
-
 			if (segmentNumber != 0)
 			{
 				return;
@@ -277,7 +273,7 @@ namespace Brimerel.MethodEditor.Ceres
 			{
 				// Modifications are reported against the backup taken at construction or at the
 				// last reset.
-				GlobalSettings.GetModifications(m_backup.GlobalSettings, items, new SummaryHelper(en, Toolbox), View);
+				GlobalSettings.GetModifications(m_backup.GlobalSettings, items, new SummaryHelper(CultureInfo.InvariantCulture, Toolbox), View);
 			}
 			// After reporting, the backup is refreshed so the next comparison starts from the
 			// current state.

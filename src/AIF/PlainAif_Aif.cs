@@ -52,7 +52,7 @@ namespace Brimerel.MethodEditor.Ceres.AIF
             // Clone or after deserialization.
             CloneSource = null;
             m_view = new PlainAif_AifView(this);
-            ((IChanged)MassRange).Changed += MassRange_Changed;
+            MassRange.Changed += MassRange_Changed;
         }
 
         protected override void Dispose(bool disposeEvenManagedStuff)
@@ -63,7 +63,7 @@ namespace Brimerel.MethodEditor.Ceres.AIF
                 // unlink and base disposal that follow.
                 try
                 {
-                    ((IChanged)MassRange).Changed -= MassRange_Changed;
+                    MassRange.Changed -= MassRange_Changed;
                 }
                 catch { }
                 UnlinkCloneSource();
@@ -73,10 +73,10 @@ namespace Brimerel.MethodEditor.Ceres.AIF
 
         public override object Clone()
         {
-            var r = base.Clone();
+            var clone = base.Clone();
             // Links the returned clone to its current parent of this type.
-            ((PlainAif_Aif)r).LinkCloneSource();
-            return r;
+            ((PlainAif_Aif)clone).LinkCloneSource();
+            return clone;
         }
 
         private PlainAif_Aif CloneSource
@@ -93,14 +93,14 @@ namespace Brimerel.MethodEditor.Ceres.AIF
         {
             if (CloneSource != null)
             {
-                PlainAif_Aif store = CloneSource;
+                PlainAif_Aif cloneSource = CloneSource;
                 CloneSource = null;
-                if (store != null)
+                if (cloneSource != null)
                 {
                     try
                     {
-                        store.Disposing -= CloneSource_Disposing;
-                        store.ContentChanged -= CloneSource_ContentChanged;
+                        cloneSource.Disposing -= CloneSource_Disposing;
+                        cloneSource.ContentChanged -= CloneSource_ContentChanged;
                     }
                     catch { }
                 }
@@ -137,7 +137,7 @@ namespace Brimerel.MethodEditor.Ceres.AIF
         {
             // A change event from anything other than the current parent means the link is stale,
             // so it is dropped instead of copying data.
-            if (master == null || !(master == Parent))
+            if (master == null || master != Parent)
             {
                 this.UnlinkCloneSource();
                 return;
@@ -407,12 +407,12 @@ namespace Brimerel.MethodEditor.Ceres.AIF
 
         public override bool CanLinkTo(IAction parentCandidate)
         {
-            PlainAif_Aif alternative = parentCandidate as PlainAif_Aif;
-            if (alternative != null)
+            PlainAif_Aif parent = parentCandidate as PlainAif_Aif;
+            if (parent != null)
             {
                 // A candidate parent of this type must be a head with no copy yet, giving at most
                 // one copy per head and no chains.
-                if (!alternative.IsExperimentHead || (alternative.PolarityCopy != null))
+                if (!parent.IsExperimentHead || (parent.PolarityCopy != null))
                     return false;
                 // A copy added by hand links only if it is Positive; a copy made by the polarity
                 // setter is always accepted.
@@ -427,11 +427,11 @@ namespace Brimerel.MethodEditor.Ceres.AIF
             if (orphan == null)
                 return false;
 
-            PlainAif_Aif given = orphan as PlainAif_Aif;
-            if (given != null)
+            PlainAif_Aif other = orphan as PlainAif_Aif;
+            if (other != null)
             {
                 // Takes a child of this type only when neither side already has a polarity copy.
-                if ((this.PolarityCopy != null) || (given.PolarityCopy != null))
+                if ((this.PolarityCopy != null) || (other.PolarityCopy != null))
                     return false;
                 return true;
             }

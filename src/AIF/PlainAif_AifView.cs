@@ -228,7 +228,7 @@ namespace Brimerel.MethodEditor.Ceres.AIF
             get
             {
                 return m_parent.UserRole == UserRole.Application
-                    || !(SpectrumDataType == m_instrumentValues.SpectrumDataTypeDefault);
+                    || SpectrumDataType != m_instrumentValues.SpectrumDataTypeDefault;
             }
         }
 

@@ -41,9 +41,9 @@ namespace Brimerel.MethodEditor.Ceres.Editors
         {
             // Collision energies must lie between 10 and 200 with one decimal place. A stepped
             // entry takes between one and three energies.
-            FractionalDigits = 1;
-            Minimum = 10m;
-            Maximum = 200m;
+            FractionalDigits = CeresValues.NormalizedCollisionEnergyExperimentFractions;
+            Minimum = CeresValues.NormalizedCollisionEnergyMinimumConst;
+            Maximum = CeresValues.NormalizedCollisionEnergyMaximumConst;
             CountMinimum = 1;
             CountMaximum = 3;
             DefaultEnergyType = Generic.Editors.CollisionEnergyConverter.CalculateDefaultEnergyType(CollisionEnergyMode.Nce, CollisionEnergyMode.Ce);

@@ -850,7 +850,7 @@ namespace Brimerel.MethodEditor.Ceres.FS
 				// recorded as a content problem.
 				if ((inclusion != null) && (Confirmation != null) && (inclusion.DataRows < 1))
 				{
-					string scope = Get(DescriptionType.Invariant) + "." + "General" + "." + SummaryHelperInvariant.GetName(typeof(Fs_ConfirmationView), "MsMsConfirmation");
+					string scope = Get(DescriptionType.Invariant) + "." + Templates + "." + SummaryHelperInvariant.GetName(typeof(Fs_ConfirmationView), "MsMsConfirmation");
 
 					items.Add(new Cfr21Entry(Cfr21Entry.Type.Content, "Inclusion list is empty", scope));
 				}
