@@ -20,11 +20,11 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 	internal class FsVdia_Fullscan : CannedExperiment, IGanttItem
 	{
 		/// <summary>
-		/// Hides the base constant so this experiment lists under its own name.
+		/// The name this experiment lists under.
 		/// </summary>
-		new internal const string ExperimentName = "Full MS - vDIA";
+		internal const string ExperimentName = "Full MS - vDIA";
 
-  		new internal const string Templates = "General";
+  		internal const string Templates = "General";
 
 		private FsVdia_FullscanView m_view;
 
@@ -37,7 +37,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 			Relevant = PrometheusElements.MassRange | PrometheusElements.Resolution | PrometheusElements.Polarity;
 			CloneSource = null;
 			m_view = new FsVdia_FullscanView(this);
-			((IChanged)MassRange).Changed += MassRange_Changed;
+			MassRange.Changed += MassRange_Changed;
 		}
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 			{
 				try
 				{
-					((IChanged)MassRange).Changed -= MassRange_Changed;
+					MassRange.Changed -= MassRange_Changed;
 				}
 				catch
 				{ /* don't care */ }
@@ -206,14 +206,14 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 		internal void SetCompoundChildren(int count)
 		{
 			count = Math.Max(count, 1);
-			int cur = CompoundChildren.Count;
+			int currentCount = CompoundChildren.Count;
 			bool changed = false;
 
 			FsVdia_Fullscan polarityCopySource = Parent as FsVdia_Fullscan;
 			// With no children, only a polarity copy can seed the first DIA from its parent's
 			// first DIA; otherwise nothing is created.
 			if((count > 0) &&
-				(cur == 0))
+				(currentCount == 0))
 			{
 				if((polarityCopySource != null) &&
 					(polarityCopySource.CompoundChildren.Count > 0))
@@ -222,7 +222,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 					FsVdia_Vdia vdia = new FsVdia_Vdia(Toolbox, InstrumentValues);
 					CeresAction.CopyRelevantData((CeresAction)polarityCopySource.CompoundChildren[0], vdia, vdia.Relevant & ~PrometheusElements.Name);
 					Toolbox.EstablishLink(this, vdia, true);
-					++cur;
+					++currentCount;
 				}
 				else
                 {
@@ -230,15 +230,15 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 				}
 			}
 
-			if(count != cur)
+			if(count != currentCount)
 			{
 				// Removes surplus children from the end, so the first DIA is always kept.
-				for(int i = (cur - 1); i >= count; --i)
+				for(int i = (currentCount - 1); i >= count; --i)
 				{
 					Toolbox.Destroy(CompoundChildren[i]);
 				}
 
-				for(int i = cur; i < count; ++i)
+				for(int i = currentCount; i < count; ++i)
 				{
 					changed = true;
 					FsVdia_VdiaComponent component = CreateComponent();
@@ -413,12 +413,12 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 							// The head turns positive and its programmatically added copy will
 							// turn negative through the clone source link.
 							base.PolarityState = PolarityState.positive;
-							FsVdia_Fullscan sp = (FsVdia_Fullscan) CreateNewInstance();
+							FsVdia_Fullscan copy = (FsVdia_Fullscan) CreateNewInstance();
 							// The flag is set only while linking, so CanLinkTo accepts this copy
 							// whatever its polarity.
-							sp.ProgrammaticallyAdded = true;
-							Toolbox.EstablishLink(this, sp, false);
-							sp.ProgrammaticallyAdded = false;
+							copy.ProgrammaticallyAdded = true;
+							Toolbox.EstablishLink(this, copy, false);
+							copy.ProgrammaticallyAdded = false;
 						}
 					}
 				}
@@ -461,9 +461,9 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 			{
 				// A copy, or a head that had a full scan child in the backup, counts as switching
 				// in the backup state.
-				FsVdia_Fullscan failure = Parent as FsVdia_Fullscan;
+				FsVdia_Fullscan fullscan = Parent as FsVdia_Fullscan;
 
-				if(failure != null)
+				if(fullscan != null)
 				{
 					return PolaritySwitching.switching;
 				}
@@ -476,11 +476,11 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 					}
 				}
 
-				failure = CompoundMaster as FsVdia_Fullscan;
+				fullscan = CompoundMaster as FsVdia_Fullscan;
 
 				if(CompoundMaster != null)
 				{
-					return failure.PolaritySwitchingBackup;
+					return fullscan.PolaritySwitchingBackup;
 				}
 
 				return PolarityHelper.AsSwitching(PolarityBackup);

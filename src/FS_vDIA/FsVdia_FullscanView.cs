@@ -282,19 +282,19 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 			if (child == null && backup == null)
 				return;
 
-			string key1 = string.Format(System.Globalization.NumberFormatInfo.InvariantInfo, "IsolationRange{0}", index + 1);
+			string propertyName = string.Format(System.Globalization.NumberFormatInfo.InvariantInfo, "IsolationRange{0}", index + 1);
 			if (child != null && backup != null)
 			{
-				reporter.AddValue(diaView, key1, child.IsolationRange, backup.IsolationRange);
+				reporter.AddValue(diaView, propertyName, child.IsolationRange, backup.IsolationRange);
 			}
 			else if (reporter.IsCfr21Reporter)
 			{
-				string name = m_parent.Get(DescriptionType.Name) + ".variable DIA." + reporter.GetDisplayName(diaView, key1);
-				var result = (reporter as Cfr21Reporter).CfrList;
+				string name = m_parent.Get(DescriptionType.Name) + ".variable DIA." + reporter.GetDisplayName(diaView, propertyName);
+				var cfrList = (reporter as Cfr21Reporter).CfrList;
 				// When the child is gone and the backup exists, the range was deleted. This is
 				// logged with no value.
 				if (child == null)
-					result.Add(new Link.Data.Cfr21Entry(Link.Data.Cfr21Entry.CauseDeleted, name));
+					cfrList.Add(new Link.Data.Cfr21Entry(Link.Data.Cfr21Entry.CauseDeleted, name));
 				else if (backup == null)
 				{
 					string cfr = null;
@@ -302,15 +302,15 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 					// Without a view, the invariant text falls back to "start to end m/z".
 					if (diaView != null)
 						value = m_parent.SummaryHelperInvariant.GetCfr21Text(child.IsolationRange, diaView.IsolationRangeDia,
-							diaView.GetType(), key1, out cfr);
+							diaView.GetType(), propertyName, out cfr);
 					else
 						value = string.Format(System.Globalization.NumberFormatInfo.InvariantInfo,
 							"{0} to {1} m/z", child.IsolationRange.Start, child.IsolationRange.End);
-					result.Add(new Link.Data.Cfr21Entry(Link.Data.Cfr21Entry.CauseAdded, name, value));
+					cfrList.Add(new Link.Data.Cfr21Entry(Link.Data.Cfr21Entry.CauseAdded, name, value));
 				}
 			}
 			else if (child != null)
-				reporter.AddValue(diaView, key1, child.IsolationRange, child.IsolationRangeBackup);
+				reporter.AddValue(diaView, propertyName, child.IsolationRange, child.IsolationRangeBackup);
 		}
 
 		public override void Inform(Reporter reporter)
@@ -332,26 +332,26 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 			reporter.AddValue(this, "Polarity", m_parent.PolaritySwitching, m_parent.PolaritySwitchingBackup);
 			// The order of StackNewGroups and PopStackNewGroups calls sets the group headings in
 			// the report. Keep each AddValue under its group.
-			reporter.AddValue("SourceEnergy", PrometheusElements.Section4);
+			reporter.AddValue("SourceEnergy", PrometheusElements.SourceEnergy);
 			reporter.PopStackNewGroups(FS);
-			reporter.AddValue("Resolution", PrometheusElements.Scan);
+			reporter.AddValue("Resolution", PrometheusElements.Resolution);
 			reporter.AddValue("MassRange", PrometheusElements.MassRange);
-			reporter.AddValue("AgcTarget", PrometheusElements.Section3);
-			reporter.AddValue("MaxInjectTime", PrometheusElements.Section12,
+			reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+			reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime,
 				MaxInjectTimeMinimum, MaxInjectTimeMaximum);
-			reporter.AddValue("Microscans", PrometheusElements.Section13);
-			reporter.AddValue("SpectrumDataType", PrometheusElements.Section32);
+			reporter.AddValue("Microscans", PrometheusElements.Microscans);
+			reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
 			if (diaView != null)
 			{
 				reporter.PopStackNewGroups(vDIA);
-				reporter.AddValue(diaChild, "ResolutionDia", PrometheusElements.Scan);
+				reporter.AddValue(diaChild, "ResolutionDia", PrometheusElements.Resolution);
 				if (reporter.SupportsCfr21)
 				{
 					reporter.AddValue(diaView, "RangeCount",
 						m_parent.CompoundChildren.Count, Math.Max(1, m_parent.CompoundChildrenBackup.Count));
 					reporter.AddValue(diaChild,
 						m_parent.CompoundChildren.Count > 1 ? "IsolationRange1" : "IsolationRangeDia",
-						PrometheusElements.Section11);
+						PrometheusElements.IsolationRange);
 					// Indices 1..7 cover the secondary children. Index 0 is reported above as
 					// IsolationRange1 or IsolationRangeDia.
 					for (int i = 1; i < 8; i++)
@@ -363,17 +363,17 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 						m_parent.CompoundChildren.Count, Math.Max(1, m_parent.CompoundChildrenBackup.Count));
 					reporter.AddValue(diaChild,
 						m_parent.CompoundChildren.Count > 1 ? "IsolationRange1" : "IsolationRangeDia",
-						PrometheusElements.Section11);
+						PrometheusElements.IsolationRange);
 					for (int i = 1; i < 8; i++)
 						CompoundChildrenModifications(reporter, i, diaView);
 				}
-				reporter.AddValue(diaChild, "HcdEnergyDia", PrometheusElements.Section124);
-				reporter.AddValue(diaChild, "DdFirstMassDia", PrometheusElements.DevelopmentStage17);
-				reporter.AddValue(diaChild, "AgcTargetDia", PrometheusElements.Section3);
-				reporter.AddValue(diaChild, "MaxInjectTimeDia", PrometheusElements.Section12,
+				reporter.AddValue(diaChild, "HcdEnergyDia", PrometheusElements.HcdEnergy);
+				reporter.AddValue(diaChild, "DdFirstMassDia", PrometheusElements.DdFirstMass);
+				reporter.AddValue(diaChild, "AgcTargetDia", PrometheusElements.AgcTarget);
+				reporter.AddValue(diaChild, "MaxInjectTimeDia", PrometheusElements.MaxInjectTime,
 					MaxInjectTimeMinimum, MaxInjectTimeMaximum);
-				reporter.AddValue(diaChild, "MicroscansDia", PrometheusElements.Section13);
-				reporter.AddValue(diaChild, "SpectrumDataTypeDia", PrometheusElements.Section32);
+				reporter.AddValue(diaChild, "MicroscansDia", PrometheusElements.Microscans);
+				reporter.AddValue(diaChild, "SpectrumDataTypeDia", PrometheusElements.SpectrumDataType);
 			}
 		}
 

@@ -25,13 +25,13 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 		{
 			// Only these elements are copied from a clone source or checked, after the exclusions
 			// in Check and in the copy.
-			Relevant = PrometheusElements.Section4 | PrometheusElements.Section3
-				 | PrometheusElements.Scan | PrometheusElements.Section128
-				 | PrometheusElements.Section11 | PrometheusElements.MassRange
+			Relevant = PrometheusElements.SourceEnergy | PrometheusElements.AgcTarget
+				 | PrometheusElements.Resolution | PrometheusElements.Section128
+				 | PrometheusElements.IsolationRange | PrometheusElements.MassRange
 				 | PrometheusElements.Polarity | PrometheusElements.Section1
-				 | PrometheusElements.Section124 | PrometheusElements.Section12 | PrometheusElements.Section13
+				 | PrometheusElements.HcdEnergy | PrometheusElements.MaxInjectTime | PrometheusElements.Microscans
 				 | PrometheusElements.Section31
-				 | PrometheusElements.DevelopmentStage17 | PrometheusElements.Section32;
+				 | PrometheusElements.DdFirstMass | PrometheusElements.SpectrumDataType;
 
 			m_view = new FsVdia_VdiaView(this);
 			ProtectedView.Recheck();
@@ -117,7 +117,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 
 		private void CloneSource_ContentChanged(FsVdia_Vdia source)
 		{
-			FsVdia_Vdia newSource = null;
+			FsVdia_Vdia currentSource = null;
 
 			var master = CompoundMaster as FsVdia_Fullscan;
 			if (master != null)
@@ -125,13 +125,13 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 				master = master.Parent as FsVdia_Fullscan;
 				if (master != null && master.CompoundChildren.Count > 0)
 				{
-					newSource = master.CompoundChildren[0] as FsVdia_Vdia;
+					currentSource = master.CompoundChildren[0] as FsVdia_Vdia;
 				}
 			}
 
 			// The source is dropped when it is no longer the outer step's first child, for example
 			// after a reorder.
-			if (source == null || source != newSource)
+			if (source == null || source != currentSource)
 				UnlinkCloneSource();
 			else
 			{
@@ -237,8 +237,8 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 		{
 			get
 			{
-				// Section124 and Section30 are left out of validation.
-				return Relevant & ~(PrometheusElements.Section124 | PrometheusElements.Section30);
+				// HcdEnergy and Section30 are left out of validation.
+				return Relevant & ~(PrometheusElements.HcdEnergy | PrometheusElements.Section30);
 			}
 		}
 
@@ -286,11 +286,11 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 				{
 					UnlinkCloneSource();
 					if (CompoundMaster != null)
-						((INode)CompoundMaster).ContentChanged -= CompoundMaster_ContentChanged;
+						CompoundMaster.ContentChanged -= CompoundMaster_ContentChanged;
 					base.CompoundMaster = value;
 					if (CompoundMaster != null)
 					{
-						((INode)CompoundMaster).ContentChanged += CompoundMaster_ContentChanged;
+						CompoundMaster.ContentChanged += CompoundMaster_ContentChanged;
 						CompoundMaster_ContentChanged();
 					}
 					LinkCloneSource();		// call it always, even when no new source is needed because of incompatible parents
@@ -308,11 +308,11 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 		public override void Layout(IPosition upperLeft)
 		{
 			// A range of (-1, 0) leaves the node with no drawable area in the graph.
-			IRange zero = Toolbox.CreateRange(-1, 0);
-			CoreBounds.RangeX = zero;
-			CoreBounds.RangeY = zero;
-			Bounds.RangeX = zero;
-			Bounds.RangeY = zero;
+			IRange empty = Toolbox.CreateRange(-1, 0);
+			CoreBounds.RangeX = empty;
+			CoreBounds.RangeY = empty;
+			Bounds.RangeX = empty;
+			Bounds.RangeY = empty;
 		}
 
 		public override void New()
@@ -320,7 +320,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 			using (GetDelayedUpdate())
 			{
 				base.New();
-				HcdEnergies = new CollisionEnergies(InstrumentValues, new[] { new decimal(30) });
+				HcdEnergies = new CollisionEnergies(InstrumentValues, new[] { DefaultNce });
 				Resolution = 17500;
 				AgcTarget = DefaultAgcTarget;
 				// -1 falls below the minimum and appears to stand for automatic inject time.

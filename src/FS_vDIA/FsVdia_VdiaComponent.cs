@@ -134,13 +134,13 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
         /// The source may have moved since the link was made; a mismatch relinks to the current
         /// source, or unlinks when there is none.
         /// </summary>
-        private void CloneSource_ContentChanged(FsVdia_Vdia master)
+        private void CloneSource_ContentChanged(FsVdia_Vdia source)
         {
            FsVdia_Vdia cloneSource = GetCurrentCloneSource();
 
-           if (master == null || master != cloneSource)
+           if (source == null || source != cloneSource)
             {
-                if (master != null && cloneSource != null)
+                if (source != null && cloneSource != null)
                 {
                     LinkCloneSource();
                 }
@@ -154,10 +154,10 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 
             // UI level and upload are never copied. User role is copied only between two
             // components; from a plain FsVdia_Vdia it is kept.
-            if (master is FsVdia_VdiaComponent)
+            if (source is FsVdia_VdiaComponent)
             {
                 PrometheusAction.CopyRelevantData(
-                    master,
+                    source,
                     this,
                     Relevant &
                     ~(PrometheusElements.UiLevel |
@@ -166,7 +166,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
             else
             {
                 PrometheusAction.CopyRelevantData(
-                    master,
+                    source,
                     this,
                     Relevant &
                     ~(PrometheusElements.UiLevel |
@@ -278,14 +278,14 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 
                     if (CompoundMaster != null)
                     {
-                        ((INode)CompoundMaster).ContentChanged -= CompoundMaster_ContentChanged;
+                        CompoundMaster.ContentChanged -= CompoundMaster_ContentChanged;
                     }
 
                     base.CompoundMaster = value;
 
                     if (CompoundMaster != null)
                     {
-                        ((INode)CompoundMaster).ContentChanged += CompoundMaster_ContentChanged;
+                        CompoundMaster.ContentChanged += CompoundMaster_ContentChanged;
                         CompoundMaster_ContentChanged();
                     }
 

@@ -75,9 +75,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
         /// </summary>
         internal void Recheck()
         {
-            FsVdia_Vdia node = m_parent;
-
-            if (node != null)
+            if (m_parent != null)
             {
                 decimal isolationStart = m_parent.IsolationRange.Start;
                 decimal isolationEnd = m_parent.IsolationRange.End;
@@ -94,16 +92,16 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
                         Math.Max(50, isolationEnd / 15) :
                         m_parent.DdFirstMass;
                 // Rounded to the instrument's mass precision before it is compared and stored.
-                start = Math.Round(start, node.InstrumentValues.MassRangeFractionsRange);
+                start = Math.Round(start, m_parent.InstrumentValues.MassRangeFractionsRange);
 
                 // A start below both one fifteenth of the end and the isolation start is raised by
                 // one precision step.
-                if (start < (node.IsolationRange.End / 15) && (start < node.IsolationRange.Start))
+                if (start < (m_parent.IsolationRange.End / 15) && (start < m_parent.IsolationRange.Start))
                 {
-                    start += node.InstrumentValues.MassRangeEpsilonRange;
+                    start += m_parent.InstrumentValues.MassRangeEpsilonRange;
                 }
 
-                node.MassRange.Set(
+                m_parent.MassRange.Set(
                     start,
                     isolationEnd);
             }
@@ -180,11 +178,11 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
         /// </summary>
         internal FsVdia_Vdia Component(int index)
         {
-            FsVdia_Fullscan parent = m_parent.CompoundMaster as FsVdia_Fullscan;
+            FsVdia_Fullscan master = m_parent.CompoundMaster as FsVdia_Fullscan;
 
-            if (parent != null && parent.CompoundChildren.Count >= index)
+            if (master != null && master.CompoundChildren.Count >= index)
             {
-                return parent.CompoundChildren[index - 1] as FsVdia_Vdia;
+                return master.CompoundChildren[index - 1] as FsVdia_Vdia;
             }
 
             return null;
@@ -210,13 +208,13 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
         {
             get
             {
-                FsVdia_Fullscan parent = m_parent.CompoundMaster as FsVdia_Fullscan;
+                FsVdia_Fullscan master = m_parent.CompoundMaster as FsVdia_Fullscan;
 
-                if (parent != null)
+                if (master != null)
                 {
                     // The segment count equals the number of children of the full scan, or 0
                     // without one.
-                    return parent.CompoundChildren.Count;
+                    return master.CompoundChildren.Count;
                 }
 
                 return 0;
@@ -224,13 +222,13 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
 
             set
             {
-                FsVdia_Fullscan parent = m_parent.CompoundMaster as FsVdia_Fullscan;
+                FsVdia_Fullscan master = m_parent.CompoundMaster as FsVdia_Fullscan;
 
-                if (parent != null)
+                if (master != null)
                 {
                     // Changing the count rebuilds the full scan's children, which is why all
                     // properties are refreshed.
-                    parent.SetCompoundChildren(value);
+                    master.SetCompoundChildren(value);
                 }
             }
         }
@@ -431,7 +429,7 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
         {
             get
             {
-                return 30;
+                return FsVdia_Vdia.DefaultNce;
             }
         }
 
@@ -478,11 +476,11 @@ namespace Brimerel.MethodEditor.Ceres.FS_vDIA
                 // span, then is capped by the instrument maximum. With ends 800 and 1000 and a
                 // span of 5, the result is 995 before the cap.
                 decimal maximum = DdFirstMassMinimum;
-                FsVdia_Fullscan parent = m_parent.CompoundMaster as FsVdia_Fullscan;
+                FsVdia_Fullscan master = m_parent.CompoundMaster as FsVdia_Fullscan;
 
-                if (parent != null)
+                if (master != null)
                 {
-                    foreach (IAction child in parent.CompoundChildren)
+                    foreach (IAction child in master.CompoundChildren)
                     {
                         FsVdia_Vdia vdiaChild = child as FsVdia_Vdia;
 

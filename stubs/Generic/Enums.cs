@@ -24,7 +24,6 @@ namespace Brimerel.MethodEditor.Generic
 		/// <summary>Resolution. Bit 1: reported by Fs_Fullscan and the Confirmation.</summary>
 		Resolution = 1L << 1,
 		Mass = Resolution,
-		Scan = Resolution,
 
 		/// <summary>Scan (mass) range. Bit 2: 0x0C, an extra scan range keeps its own; not a Confirmation element.</summary>
 		MassRange = 1L << 2,
@@ -32,7 +31,6 @@ namespace Brimerel.MethodEditor.Generic
 
 		/// <summary>Isolation range (window). Bit 3: 0x0C, an extra scan range keeps its own; in 0x445FA0FBFA.</summary>
 		IsolationRange = 1L << 3,
-		Section11 = IsolationRange,
 		PrecursorMassRange = IsolationRange,
 		IsolationLow = IsolationRange,
 		IsolationHigh = IsolationRange,
@@ -42,7 +40,6 @@ namespace Brimerel.MethodEditor.Generic
 		/// <summary>AGC target. Bit 4: in 0x4000007FF and 0x445FA0FBFA.</summary>
 		AgcTarget = 1L << 4,
 		AgcTargetOf = AgcTarget,
-		Section3 = AgcTarget,
 
 		/// <summary>Maximum inject time (-1 = auto). Bit 5: in 0x4000007FF and 0x445FA0FBFA.</summary>
 		MaxInjectTime = 1L << 5,
@@ -50,17 +47,14 @@ namespace Brimerel.MethodEditor.Generic
 		InjectTime = MaxInjectTime,
 		InjectTimeAuto = MaxInjectTime,
 		MaximumScanTime = MaxInjectTime,
-		Section12 = MaxInjectTime,
 
 		/// <summary>In-source CID. Bit 6: 0x40000040, Confirmation.Check leaves it out (it follows the parent, like Discovery's Check).</summary>
 		SourceEnergy = 1L << 6,
-		Section4 = SourceEnergy,
 
 		/// <summary>Spectrum data type. Bit 7: in 0x4000007FF and 0x445FA0FBFA.</summary>
 		SpectrumDataType = 1L << 7,
 		DataType = SpectrumDataType,
 		SpecDataType = SpectrumDataType,
-		Section32 = SpectrumDataType,
 
 		/// <summary>Runtime. Bit 8: in 0x4000007FF (Fs_Fullscan's clone copy masks it out) and 0x40000101/0x50200101 (a copy keeps its own).</summary>
 		Runtime = 1L << 8,
@@ -76,14 +70,12 @@ namespace Brimerel.MethodEditor.Generic
 		Microscans = 1L << 10,
 		MicroScans = Microscans,
 		MicroscanCount = Microscans,
-		Section13 = Microscans,
 
 		/// <summary>Isolation offset. Bit 11: Confirmation element.</summary>
 		IsolationOffset = 1L << 11,
 
 		/// <summary>dd first mass. Bit 12: Confirmation element.</summary>
 		DdFirstMass = 1L << 12,
-		DevelopmentStage17 = DdFirstMass,
 		/// <summary>Sim reports "DdFirstMassMsMs" with this spelling.</summary>
 		DdMasterId = DdFirstMass,
 
@@ -162,7 +154,6 @@ namespace Brimerel.MethodEditor.Generic
 		HcdEnergies = HcdEnergy,
 		Dissociation = HcdEnergy,
 		CollisionEnergies = HcdEnergy,
-		Section124 = HcdEnergy,
 		Ce = HcdEnergy,
 		/// <summary>Stepped energies live in the CollisionEnergies value.</summary>
 		StepEnergy = HcdEnergy,
