@@ -444,7 +444,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
                 }
 
                 reporter.AddValue(msms, "LcHoldoffMsMs", PrometheusElements.LcHoldoff);
-                reporter.AddValue(msms, "DynamicExclusionMsMs", PrometheusElements.DynamicExclusionMaster0, msmsView.DynamicExclusionMinimum, msmsView.DynamicExclusionMaximum);
+                reporter.AddValue(msms, "DynamicExclusionMsMs", PrometheusElements.DynamicExclusion, msmsView.DynamicExclusionMinimum, msmsView.DynamicExclusionMaximum);
                 reporter.AddValue(msms, "SpectrumDataTypeMsMs", PrometheusElements.SpecDataType);
             }
         }

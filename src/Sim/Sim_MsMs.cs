@@ -45,7 +45,7 @@ namespace Brimerel.MethodEditor.Ceres.Sim
                 PrometheusElements.Mass | PrometheusElements.ChargeStates |
                 PrometheusElements.Polarity |
                 PrometheusElements.CollisionEnergyType | PrometheusElements.HigherChargeStates |
-                PrometheusElements.DynamicExclusionMaster0 | PrometheusElements.IsolationRange |
+                PrometheusElements.DynamicExclusion | PrometheusElements.IsolationRange |
                 PrometheusElements.Radius | PrometheusElements.IsolationOffset | PrometheusElements.StepEnergy |
                 PrometheusElements.CollisionEnergies | PrometheusElements.AgcTarget | PrometheusElements.SourceEnergy |
                 PrometheusElements.Inclusion | PrometheusElements.Exclusion | PrometheusElements.InclusionOutsideExclusion |

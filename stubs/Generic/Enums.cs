@@ -118,7 +118,6 @@ namespace Brimerel.MethodEditor.Generic
 		LcHoldoff = 1L << 24,
 		/// <summary>Dynamic exclusion (-1 = auto). Bit 25: Confirmation element.</summary>
 		DynamicExclusion = 1L << 25,
-		DynamicExclusionMaster0 = DynamicExclusion,
 		/// <summary>Underfill ratio. Bit 26: Confirmation element.</summary>
 		UnderfillRatio = 1L << 26,
 		DdThreshold = UnderfillRatio,
